@@ -109,7 +109,7 @@ namespace CymeZa.Clases.Ubl_XML
         public string Deudas { get; set; }
         public decimal Redondeo { get; set; }
         public string ComprobTotal { get; set; }
-        private List<string> OtrosDocumentos { get; set; }
+        private List<string> OtrosDocumentos { get; set; } = new List<string>();
         /// <summary>
         /// The unhashed CUNE source. Only its SHA-384 is published.
         /// </summary>
@@ -171,14 +171,14 @@ namespace CymeZa.Clases.Ubl_XML
                 // The QR text repeats the CUNE values with labels and no separators between
                 // fields.
                 stQr.Append("NumNE: " + this.Numero);
-                stQr.Append("FecNE:" + FechaGenAjusteNom);
+                stQr.Append("FecNE:" + FechaGenAjusteNom.ToString("yyyy-MM-dd"));
                 stQr.Append("HorNE:" + this.FechaCargue.ToString("HH:mm:ssK"));
                 stQr.Append("ValDev:" + this.DevengTotal);
                 stQr.Append("ValDed:" + this.DeduccTotal);
                 stQr.Append("ValToINE:" + this.ComprobTotal);
                 stQr.Append("NitNE:" + this.Empleador.Nit);
                 stQr.Append("DocEmp:" + Trabajador.CodEmpleado);
-                stQr.Append("TipoXML:102");
+                stQr.Append("TipoXML:103");
                 stQr.Append("Software-Pin" + this.PIN);
                 stQr.Append("TipAmb:" + this.Ambiente.ToString());
                 // Level L, the lowest error correction, gives the smallest symbol for this text.

@@ -5,6 +5,7 @@ using CymeZa.Dian_UBL.invoiceV2_1;
 using CymeZa.Funciones;
 using IDType = CymeZa.Dian_UBL.invoiceV2_1.IDType;
 using NameType1 = CymeZa.Dian_UBL.invoiceV2_1.NameType1;
+using ValueType = CymeZa.Dian_UBL.invoiceV2_1.ValueType;
 
 namespace CymeZa.Clases.Ubl_XML
 {

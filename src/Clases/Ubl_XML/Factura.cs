@@ -5,7 +5,6 @@ using CymeZa.Funciones;
 using CymeZa.Dian_UBL.invoiceV2_1;
 using System.Xml;
 using ContratoComponentes;
-using CymeZa.Dian_UBL.filesV2_1;
 using Gma.QrCodeNet.Encoding;
 using Gma.QrCodeNet.Encoding.Windows.Render;
 using System.Drawing.Imaging;
@@ -15,7 +14,6 @@ using System.Net.Security;
 using System.Text;
 using System.Xml.Linq;
 using Newtonsoft.Json;
-using CymeZa.Clases.Ubl;
 
 namespace CymeZa.Clases.Ubl_XML
 {
@@ -1357,7 +1355,7 @@ namespace CymeZa.Clases.Ubl_XML
                             ""codsucursal"":""{4}"",                    
                             ""idcliente"":""{5}"",                    
                             ""idtercero"":""{6}"",                    
-                            ""numdoc"":""{7}"",
+                            ""numdoc"":""{7}""
                             }";
 
             string parametros = parameters;
@@ -1414,7 +1412,7 @@ namespace CymeZa.Clases.Ubl_XML
 
         public String GenerarZip(String agDirectory = null, String pathCertificado = null)
         {
-            List<String> archivosAIncluir = new List<String>() { this.GenerarXML(agDirectory,pathCertificado) };
+            List<String> archivosAIncluir = new List<String>() { this.GenerarXML(agDirectory, "fv" + Cadena.llenarCeroIzqDer(this.NitFacturadorE, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) + Cadena.llenarCeroIzqDer(this.Resolucion.Prefijo != null && !string.IsNullOrWhiteSpace(this.Resolucion.Prefijo) ? this.Consecutivo.Replace(this.Resolucion.Prefijo, "") : this.Consecutivo, 15) + ".xml", pathCertificado, CertificadoClave) };
             archivosAIncluir.AddRange(OtrosDocumentos);
             var pathZip = (agDirectory ?? "") + "z" +
                     Cadena.llenarCeroIzqDer(this.NitFacturadorE, 10) +

@@ -1,4 +1,3 @@
-using CymeZa.Auditoria;
 using CymeZa.Dian_UBL.debitnoteV2;
 using CymeZa.Funciones;
 using System;
@@ -10,7 +9,7 @@ using System.Xml;
 using ContratoComponentes;
 using Gma.QrCodeNet.Encoding;
 using Gma.QrCodeNet.Encoding.Windows.Render;
-using Estandares = CymeZa.Funciones.DianStandares;
+using Estandares = CymeZa.Clases.Ubl_XML.DianStandares;
 using System.Xml.Linq;
 
 namespace CymeZa.Clases.Ubl_XML

@@ -190,7 +190,7 @@ namespace CymeZa.Utilities.XmlSoap
                     ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
                     respuestaSoap = wc.UploadString(
-                        new Uri("https://vpfe.dian.gov.co/WcfDianCustomerServices.svc"), "POST", xmlPeticion);
+                        new Uri(System.Configuration.ConfigurationManager.AppSettings["UrlDian"] ?? "https://vpfe.dian.gov.co/WcfDianCustomerServices.svc"), "POST", xmlPeticion);
                 }
 
                 return respuestaSoap;
@@ -533,8 +533,8 @@ namespace CymeZa.Utilities.XmlSoap
 
                 // Signs in the provider role, using the current time as the signing time.
                 Firmar.RolFirmante = eFacturacionColombia_V2.Firma.RolFirmante.Proveedor;
-                Firmar.RutaCertificado = @"C:\Users\usuario\Desktop\prueba firma AttachedDocument\Firmar AttachedDocument\Firmar AttachedDocument\certificado\000000000.p12";
-                Firmar.ClaveCertificado = "CLAVE_CERTIFICADO";
+                Firmar.RutaCertificado = pathCertificado + ".p12";
+                Firmar.ClaveCertificado = claveCertificado;
                 byte[] salida = Firmar.FirmarAttachedDocument(archivo, DateTime.Now, 1);
 
 

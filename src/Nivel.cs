@@ -1,0 +1,7 @@
+namespace CymeZa
+{
+    /// <summary>
+    /// Nivel de gravedad del error
+    /// </summary>
+    public enum Nivel { advertencia }
+}

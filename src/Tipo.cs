@@ -1,0 +1,7 @@
+namespace CymeZa
+{
+    /// <summary>
+    /// Tipo de Error
+    /// </summary>
+    public enum Tipo { proceso, factura }
+}
