@@ -27,9 +27,9 @@ namespace Servicios
 
         static readonly Dictionary<string, string> tipos = new Dictionary<string, string>
         {
-            ["Invoice"] = "Factura electrónica", ["CreditNote"] = "Nota crédito", ["DebitNote"] = "Nota débito",
-            ["ApplicationResponse"] = "Evento", ["NominaIndividual"] = "Nómina Individual",
-            ["NominaIndividualDeAjuste"] = "Nómina Individual de Ajuste",
+            ["Invoice"] = "La Factura electrónica", ["CreditNote"] = "La Nota crédito", ["DebitNote"] = "La Nota débito",
+            ["ApplicationResponse"] = "El evento", ["NominaIndividual"] = "La Nómina Individual",
+            ["NominaIndividualDeAjuste"] = "La Nómina Individual de Ajuste",
         };
 
         // Lo que se guarda de cada envío: la respuesta dada, el XML, el NIT del emisor y su sts:InvoiceControl.
@@ -72,10 +72,10 @@ namespace Servicios
                     var llave = Guid.NewGuid().ToString();
                     lotes[llave] = new Lote { R = Recibir(P("contentFile")) };
                     ns = Dc("UploadDocumentResponse");
-                    r = new[] { new XElement(ns + "ErrorMessageList"), new XElement(ns + "ZipKey", llave) };
+                    r = new[] { E(ns + "ErrorMessageList"), E(ns + "ZipKey", llave) };
                     break;
                 case "GetStatusZip":
-                    r = new[] { new XElement(B + "DianResponse", !lotes.TryGetValue(clave, out var lote) ? NoEncontrado(clave)
+                    r = new[] { E(B + "DianResponse", !lotes.TryGetValue(clave, out var lote) ? NoEncontrado(clave)
                         : Campos(Interlocked.Increment(ref lote.Consultas) > 1 ? lote.R
                             : new Resultado { Codigo = "", Descripcion = "Batch en proceso de validación.", Mensaje = "", Clave = clave })) };
                     break;
@@ -93,8 +93,8 @@ namespace Servicios
                 case "GetXmlByDocumentKey":
                     ns = Dc("EventResponse");
                     r = doc != null
-                        ? new[] { new XElement(ns + "Code", "100"), new XElement(ns + "Message", "Acción completada OK."), new XElement(ns + "XmlBytesBase64", Convert.ToBase64String(doc.Xml)) }
-                        : new[] { new XElement(ns + "Code", "66"), new XElement(ns + "Message", $"No se encontró el documento {clave}."), Nulo(ns + "XmlBytesBase64") };
+                        ? new[] { E(ns + "Code", "100"), E(ns + "Message", "Acción completada OK."), E(ns + "XmlBytesBase64", Convert.ToBase64String(doc.Xml)) }
+                        : new[] { E(ns + "Code", "66"), E(ns + "Message", $"No se encontró el documento {clave}."), Nulo(ns + "XmlBytesBase64") };
                     break;
                 case "GetNumberingRange":
                     ns = Dc("NumberRangeResponseList");
@@ -105,8 +105,8 @@ namespace Servicios
                 default:
                     return Falla(soap, "Operación no soportada: " + op.Name.LocalName);
             }
-            return Sobre(S12, new XElement(Wcf + op.Name.LocalName + "Response", new XElement(Wcf + op.Name.LocalName + "Result",
-                new XAttribute(XNamespace.Xmlns + "b", ns), new XAttribute(XNamespace.Xmlns + "c", C), new XAttribute(XNamespace.Xmlns + "i", I), r)));
+            return Sobre(soap, E(Wcf + op.Name.LocalName + "Response", E(Wcf + op.Name.LocalName + "Result",
+                Ns("b", ns), Ns("c", C), Ns("i", I), r)));
         }
 
         // Abre el zip, revisa su XML y guarda lo recibido bajo su CUFE/CUDE/CUNE.
@@ -156,7 +156,7 @@ namespace Servicios
             {
                 r.Codigo = "00";
                 r.Descripcion = "Procesado Correctamente.";
-                r.Mensaje = $"La {(tipos.TryGetValue(x.Name.LocalName, out var tipo) ? tipo : x.Name.LocalName)} {id}, ha sido autorizada.";
+                r.Mensaje = $"{(tipos.TryGetValue(x.Name.LocalName, out var tipo) ? tipo : "El documento " + x.Name.LocalName)} {id}, ha sido autorizada.";
                 r.Xml64 = Respuesta(nit, new[] { new[] { "02", "Documento validado por la DIAN", id, r.Clave, nomina ? "CUNE-SHA384" : (string)uuid.Attribute("schemeName") ?? "CUFE-SHA384" } });
                 var respuesta = x.Element(Cac + "DocumentResponse");
                 var referido = (string)respuesta?.Element(Cac + "DocumentReference")?.Element(Cbc + "UUID");
@@ -167,7 +167,8 @@ namespace Servicios
                         (string)respuesta.Element(Cac + "Response")?.Element(Cbc + "Description"), id, r.Clave, "CUDE-SHA384",
                     });
             }
-            if (r.Clave != "") documentos[r.Clave] = new Documento { R = r, Xml = bytes, Nit = nit, Control = D("InvoiceControl") };
+            var nuevo = new Documento { R = r, Xml = bytes, Nit = nit, Control = D("InvoiceControl") };
+            if (r.Clave != "") documentos.AddOrUpdate(r.Clave, nuevo, (_, previo) => previo.R.Codigo == "00" && r.Codigo != "00" ? previo : nuevo);
             return r;
         }
 
@@ -176,16 +177,16 @@ namespace Servicios
         static string Respuesta(string nit, IEnumerable<string[]> referidos)
         {
             var ahora = DateTime.UtcNow.AddHours(-5);
-            XElement Parte(string nombre, string companyId) => new XElement(Cac + nombre, new XElement(Cac + "PartyTaxScheme",
-                new XElement(Cbc + "CompanyID", companyId), new XElement(Cac + "TaxScheme", new XElement(Cbc + "ID", "01"), new XElement(Cbc + "Name", "IVA"))));
-            var ar = new XElement(Ar + "ApplicationResponse", new XAttribute(XNamespace.Xmlns + "cac", Cac), new XAttribute(XNamespace.Xmlns + "cbc", Cbc),
-                new XElement(Cbc + "UBLVersionID", "UBL 2.1"), new XElement(Cbc + "CustomizationID", "1"), new XElement(Cbc + "ProfileID", "DIAN 2.1"),
-                new XElement(Cbc + "ID", Interlocked.Increment(ref consecutivo)), new XElement(Cbc + "IssueDate", ahora.ToString("yyyy-MM-dd")),
-                new XElement(Cbc + "IssueTime", ahora.ToString("HH:mm:ss") + "-05:00"),
+            XElement Parte(string nombre, string companyId) => E(Cac + nombre, E(Cac + "PartyTaxScheme",
+                E(Cbc + "CompanyID", companyId), E(Cac + "TaxScheme", E(Cbc + "ID", "01"), E(Cbc + "Name", "IVA"))));
+            var ar = E(Ar + "ApplicationResponse", Ns("cac", Cac), Ns("cbc", Cbc),
+                E(Cbc + "UBLVersionID", "UBL 2.1"), E(Cbc + "CustomizationID", "1"), E(Cbc + "ProfileID", "DIAN 2.1"),
+                E(Cbc + "ID", Interlocked.Increment(ref consecutivo)), E(Cbc + "IssueDate", ahora.ToString("yyyy-MM-dd")),
+                E(Cbc + "IssueTime", ahora.ToString("HH:mm:ss") + "-05:00"),
                 Parte("SenderParty", "800197268"), Parte("ReceiverParty", nit ?? ""),
-                referidos.Select(d => new XElement(Cac + "DocumentResponse",
-                    new XElement(Cac + "Response", new XElement(Cbc + "ResponseCode", d[0]), new XElement(Cbc + "Description", d[1])),
-                    new XElement(Cac + "DocumentReference", new XElement(Cbc + "ID", d[2]), new XElement(Cbc + "UUID", new XAttribute("schemeName", d[4]), d[3])))));
+                referidos.Select(d => E(Cac + "DocumentResponse",
+                    E(Cac + "Response", E(Cbc + "ResponseCode", d[0]), E(Cbc + "Description", d[1])),
+                    E(Cac + "DocumentReference", E(Cbc + "ID", d[2]), E(Cbc + "UUID", new XAttribute("schemeName", d[4]), d[3])))));
             return Convert.ToBase64String(Encoding.UTF8.GetBytes("<?xml version=\"1.0\" encoding=\"UTF-8\"?>" + ar.ToString(SaveOptions.DisableFormatting)));
         }
 
@@ -198,20 +199,20 @@ namespace Servicios
                 .Select(d => new[] { "InvoiceAuthorization", "StartDate", "Prefix", "From", "To", "StartDate", "EndDate" }.Select(k => V(d.Control, k)).ToArray())
                 .GroupBy(v => string.Join("|", v)).Select(g => g.First()).ToList();
             if (rangos.Count == 0)
-                return new[] { new XElement(ns + "OperationCode", "301"), new XElement(ns + "OperationDescription", $"No se encontraron rangos de numeración para el NIT {nit}."), Nulo(ns + "ResponseList") };
+                return new[] { E(ns + "OperationCode", "301"), E(ns + "OperationDescription", $"No se encontraron rangos de numeración para el NIT {nit}."), Nulo(ns + "ResponseList") };
             var campos = new[] { "ResolutionNumber", "ResolutionDate", "Prefix", "FromNumber", "ToNumber", "ValidDateFrom", "ValidDateTo" };
-            return new[] { new XElement(ns + "OperationCode", "100"), new XElement(ns + "OperationDescription", "Acción completada OK"),
-                new XElement(ns + "ResponseList", new XAttribute(XNamespace.Xmlns + "n", n), rangos.Select(v => new XElement(n + "NumberRangeResponse",
-                    campos.Select((k, i) => new XElement(n + k, v[i])), Nulo(n + "TechnicalKey")))) };
+            return new[] { E(ns + "OperationCode", "100"), E(ns + "OperationDescription", "Acción completada OK"),
+                E(ns + "ResponseList", Ns("n", n), rangos.Select(v => E(n + "NumberRangeResponse",
+                    campos.Select((k, i) => E(n + k, v[i])), Nulo(n + "TechnicalKey")))) };
         }
 
-        static IEnumerable<XElement> Campos(Resultado r) => r.Errores.Select(e => new XElement(B + "ErrorMessage", new XElement(C + "string", e)))
+        static IEnumerable<XElement> Campos(Resultado r) => r.Errores.Select(e => E(B + "ErrorMessage", E(C + "string", e)))
             .Concat(new[]
             {
-                new XElement(B + "IsValid", r.Codigo == "00" ? "true" : "false"), new XElement(B + "StatusCode", r.Codigo),
-                new XElement(B + "StatusDescription", r.Descripcion), new XElement(B + "StatusMessage", r.Mensaje),
-                r.Xml64 == null ? Nulo(B + "XmlBase64Bytes") : new XElement(B + "XmlBase64Bytes", r.Xml64), Nulo(B + "XmlBytes"),
-                new XElement(B + "XmlDocumentKey", r.Clave), new XElement(B + "XmlFileName", r.Archivo),
+                E(B + "IsValid", r.Codigo == "00" ? "true" : "false"), E(B + "StatusCode", r.Codigo),
+                E(B + "StatusDescription", r.Descripcion), E(B + "StatusMessage", r.Mensaje),
+                r.Xml64 == null ? Nulo(B + "XmlBase64Bytes") : E(B + "XmlBase64Bytes", r.Xml64), Nulo(B + "XmlBytes"),
+                E(B + "XmlDocumentKey", r.Clave), E(B + "XmlFileName", r.Archivo),
             });
 
         static IEnumerable<XElement> NoEncontrado(string clave) => Campos(new Resultado
@@ -220,26 +221,28 @@ namespace Servicios
             Errores = { $"No se encontró el TrackId {clave}." },
         });
 
-        static XElement Nulo(XName nombre) => new XElement(nombre, new XAttribute(I + "nil", "true"));
+        static XElement Nulo(XName nombre) => E(nombre, new XAttribute(I + "nil", "true"));
+        static XElement E(XName nombre, params object[] contenido) => new XElement(nombre, contenido);
+        static XAttribute Ns(string prefijo, XNamespace ns) => new XAttribute(XNamespace.Xmlns + prefijo, ns);
 
         // Envío antiguo (SOAP 1.1, ReportarFactura): mismo examen del zip; "200" si se acepta.
         static (int, string, string) Legado(string documento)
         {
             var recibido = DateTime.Now;
             var r = Recibir(documento);
-            return Sobre(S11, new XElement(Rep + "EnvioFacturaElectronicaRespuesta", new XAttribute(XNamespace.Xmlns + "rep", Rep),
-                new XElement(Rep + "Version", "1"), new XElement(Rep + "ReceivedDateTime", recibido.ToString("s")),
-                new XElement(Rep + "ResponseDateTime", DateTime.Now.ToString("s")), new XElement(Rep + "Response", r.Codigo == "00" ? "200" : r.Codigo),
-                new XElement(Rep + "Comments", r.Codigo == "00" ? "Ejemplar recibido exitosamente pasará a verificación." : string.Join("//-//", r.Errores))));
+            return Sobre(S11, E(Rep + "EnvioFacturaElectronicaRespuesta", Ns("rep", Rep),
+                E(Rep + "Version", "1"), E(Rep + "ReceivedDateTime", recibido.ToString("s")),
+                E(Rep + "ResponseDateTime", DateTime.Now.ToString("s")), E(Rep + "Response", r.Codigo == "00" ? "200" : r.Codigo),
+                E(Rep + "Comments", r.Codigo == "00" ? "Ejemplar recibido exitosamente pasará a verificación." : string.Join("//-//", r.Errores))));
         }
 
         static (int, string, string) Falla(XNamespace soap, string motivo) => Sobre(soap, soap == S11
-            ? new XElement(soap + "Fault", new XElement("faultcode", "s:Client"), new XElement("faultstring", motivo))
-            : new XElement(soap + "Fault", new XElement(soap + "Code", new XElement(soap + "Value", "s:Sender")),
-                new XElement(soap + "Reason", new XElement(soap + "Text", new XAttribute(XNamespace.Xml + "lang", "es"), motivo))), 500);
+            ? E(soap + "Fault", E("faultcode", "s:Client"), E("faultstring", motivo))
+            : E(soap + "Fault", E(soap + "Code", E(soap + "Value", "s:Sender")),
+                E(soap + "Reason", E(soap + "Text", new XAttribute(XNamespace.Xml + "lang", "es"), motivo))), 500);
 
         static (int, string, string) Sobre(XNamespace soap, XElement contenido, int estado = 200) =>
-            (estado, soap == S11 ? "text/xml" : "application/soap+xml", new XElement(soap + "Envelope",
-                new XAttribute(XNamespace.Xmlns + "s", soap), new XElement(soap + "Body", contenido)).ToString(SaveOptions.DisableFormatting));
+            (estado, soap == S11 ? "text/xml" : "application/soap+xml", E(soap + "Envelope",
+                Ns("s", soap), E(soap + "Body", contenido)).ToString(SaveOptions.DisableFormatting));
     }
 }

@@ -44,7 +44,7 @@ namespace Servicios
                 var cabecera = doc.CreateElement(sobre.Prefix, "Header", soap);
                 var vieja = sobre["Header", soap];
                 if (vieja != null) sobre.ReplaceChild(cabecera, vieja); else sobre.InsertBefore(cabecera, body);
-                cabecera.SetAttribute("xmlns:wsa", Wsa);
+                sobre.SetAttribute("xmlns:wsa", Wsa);
                 string idTo = "id-" + Guid.NewGuid(), idToken = "X509-" + Guid.NewGuid(), formato = "yyyy-MM-ddTHH:mm:ss.fffZ";
                 var ahora = DateTime.UtcNow;
                 cabecera.InnerXml =

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography.Xml;
 using System.Xml;
@@ -61,6 +62,21 @@ namespace EInvoice.Tests
                 Prefijo = "SETP", Desde = 990000000, Hasta = 995000000, IdSoftware = "sw-1", Pin = "12345",
                 NitProveedor = "900373115", Clave = "fc8eac422eba16e22ffd8c6f94b3f40a6e38162c", NombreSoftware = "12345"
             };
+        }
+
+        /// <summary>
+        /// Exige que el zip tenga una sola entrada y devuelve sus bytes y su nombre
+        /// </summary>
+        public static byte[] UnicoDelZip(string zip, out string nombre)
+        {
+            using (var archivo = ZipFile.OpenRead(zip))
+            using (var ms = new MemoryStream())
+            {
+                var entrada = archivo.Entries.Single();
+                nombre = entrada.FullName;
+                using (var s = entrada.Open()) s.CopyTo(ms);
+                return ms.ToArray();
+            }
         }
 
         /// <summary>
