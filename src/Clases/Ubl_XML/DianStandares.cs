@@ -313,8 +313,8 @@ namespace CymeZa.Clases.Ubl_XML
                 {
                  
                      
-                // Per-unit branch for 23–26. Each subtotal's TaxAmount is the sum over the whole
-                // group, not the single entry.
+                // Per-unit branch for 23–26. Each subtotal's TaxAmount is its own entry's amount,
+                // so the subtotals add up to the group's TaxAmount.
                 rtaTaxTotal.Add(new TaxTotalType
                 {
                     TaxAmount = new TaxAmountType { currencyID = agIdCurrency, Value = item.Sum(i => i.VrImpuesto.ConvertToDecimal()).RedondeoDianFin() },
@@ -322,7 +322,7 @@ namespace CymeZa.Clases.Ubl_XML
                     TaxSubtotal = item.Select(i => new TaxSubtotalType
                     {
                         TaxableAmount = new TaxableAmountType { Value = "0.00", currencyID = agIdCurrency },
-                        TaxAmount = new TaxAmountType { currencyID = agIdCurrency, Value = item.Sum(ib => ib.VrImpuesto.ConvertToDecimal()).RedondeoDianFin() },
+                        TaxAmount = new TaxAmountType { currencyID = agIdCurrency, Value = i.VrImpuesto.ConvertToDecimal().RedondeoDianFin() },
                         BaseUnitMeasure = new BaseUnitMeasureType { Value = i.VrImpuesto.Equals("0.00") ? "0" : "1", unitCode = p.UnidadPdcto.ToUpper().Equals("UND") ? "94" : p.UnidadPdcto.ToUpper() },
                         PerUnitAmount = new PerUnitAmountType { Value = i.VrPorcentaje, currencyID = agIdCurrency },
                         TaxCategory = new TaxCategoryType
