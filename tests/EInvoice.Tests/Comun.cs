@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -65,17 +66,64 @@ namespace EInvoice.Tests
         }
 
         /// <summary>
-        /// Exige que el zip tenga una sola entrada y devuelve sus bytes y su nombre
+        /// Factura de venta minima para firmar y enviar: un producto de 1000.00 con IVA del 19%
         /// </summary>
-        public static byte[] UnicoDelZip(string zip, out string nombre)
+        public static Factura NuevaFactura()
+        {
+            var f = new Factura(Resolucion())
+            {
+                Proveedor = Facturador(), Cliente = Adquiriente(), NitFacturadorE = "900373115", Consecutivo = "SETP990000001",
+                TipDoc = "fvc", ModalidadFact = "ventas", FechaCargue = DateTime.Now, Fecha = DateTime.Today, FechaVence = DateTime.Today.AddDays(30),
+                FormaPago = 1, MedioPago = "10", CertificadoClave = Clave,
+                _LineExtensionAmount = "1000.00", _TaxExclusiveAmount = "1000.00", _TaxInclusiveAmount = "1190.00", _PayableAmount = "1190.00"
+            };
+            var iva = new Impuesto { IdImpuesto = "01", VrPorcentaje = "19.00", VrImpuesto = "190.00", BaseImpuesto = "1000.00" };
+            f.agregarImpuesto(CymeZa.Clases.Ubl_XML.Factura.TipoImpuesto.IVA, "19.00", "190.00", "1000.00");
+            f.agregarProducto("1", "P1", "Producto", "94", "1", "1000.00", "1000.00", "0.00", "1000.00", "0", false, new List<Impuesto> { iva });
+            return f;
+        }
+
+        /// <summary>
+        /// Nomina minima para firmar y enviar: sueldo, salud y pension; listas vacias en lo demas
+        /// </summary>
+        public static Nomina NuevaNomina()
+        {
+            var n = new Nomina(Resolucion())
+            {
+                Empleador = Facturador(), Numero = "NOM1", Consecutivo = "1", IdSoftware = "sw-1", PIN = "12345", Ambiente = 2, Simulacion = true,
+                Trabajador = new Empleado
+                {
+                    CodEmpleado = "E1", TipoTrabajador = "01", SubTipTrabajador = "00", TipoDocumento = "C", NumeroDocumento = "1020304050",
+                    Apellidos = "Rojas Diaz", Nombres = "Luis", LugarTrabajoPais = "CO", LugarTrabajoDeptoEstado = "11",
+                    LugarTrabajoMuniCiudad = "11001", LugarTrabajoDir = "Calle 1", TipoContrato = "2", Sueldo = "1500000.00"
+                },
+                FechaIngreso = new DateTime(2020, 5, 4), FechaPagoIni = new DateTime(2026, 1, 1), FechaPagoFin = new DateTime(2026, 1, 31),
+                FechaCargue = DateTime.Now, TiempoLaboradoEmpleado = "2070", DevengTotal = "1500000.00", DeduccTotal = "120000.00",
+                ComprobTotal = "1380000.00", Forma = 1, Metodo = "10", DiasTrabajados = 30, SueldoTrabajado = "1500000.00",
+                PorcentajeSalud = "4.00", DeduccionSalud = "60000.00", PorcentajeFPen = "4.00", DeduccionFPen = "60000.00", CertificadoClave = Clave
+            };
+            foreach (var p in typeof(Nomina).GetProperties().Where(p => p.PropertyType.IsGenericType && p.PropertyType.GetGenericTypeDefinition() == typeof(List<>)))
+                p.SetValue(n, Activator.CreateInstance(p.PropertyType));
+            return n;
+        }
+
+        /// <summary>
+        /// Exige un zip con una sola entrada, cuyo nombre empieza por el prefijo y cuya firma es valida,
+        /// y devuelve ese XML
+        /// </summary>
+        public static XmlDocument XmlFirmadoDelZip(string zip, string prefijo)
         {
             using (var archivo = ZipFile.OpenRead(zip))
             using (var ms = new MemoryStream())
             {
                 var entrada = archivo.Entries.Single();
-                nombre = entrada.FullName;
+                Xunit.Assert.StartsWith(prefijo, entrada.FullName);
                 using (var s = entrada.Open()) s.CopyTo(ms);
-                return ms.ToArray();
+                Xunit.Assert.True(FirmaValida(ms.ToArray()));
+                var doc = new XmlDocument();
+                ms.Position = 0;
+                doc.Load(ms);
+                return doc;
             }
         }
 

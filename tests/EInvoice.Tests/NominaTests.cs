@@ -17,6 +17,13 @@ namespace EInvoice.Tests
     {
         private const string Deveng = "1693250.00", Deducc = "120000.00", Comprob = "1573250.00";
 
+        private static Empleado Trabajador() => new Empleado
+        {
+            CodEmpleado = "E1", TipoTrabajador = "01", SubTipTrabajador = "00", TipoDocumento = "C", NumeroDocumento = "1020304050",
+            Apellidos = "Rojas Diaz", Nombres = "Luis Carlos", LugarTrabajoPais = "CO", LugarTrabajoDeptoEstado = "11",
+            LugarTrabajoMuniCiudad = "11001", LugarTrabajoDir = "Calle 1", TipoContrato = "2", Sueldo = "1500000.00"
+        };
+
         /// <summary>
         /// Un empleado con basico, auxilio de transporte, salud y pension; listas vacias en lo demas
         /// </summary>
@@ -26,12 +33,7 @@ namespace EInvoice.Tests
                 p.SetValue(doc, Activator.CreateInstance(p.PropertyType));
             dynamic d = doc;
             d.Empleador = Comun.Facturador();
-            d.Trabajador = new Empleado
-            {
-                CodEmpleado = "E1", TipoTrabajador = "01", SubTipTrabajador = "00", TipoDocumento = "C", NumeroDocumento = "1020304050",
-                Apellidos = "Rojas Diaz", Nombres = "Luis Carlos", LugarTrabajoPais = "CO", LugarTrabajoDeptoEstado = "11",
-                LugarTrabajoMuniCiudad = "11001", LugarTrabajoDir = "Calle 1", TipoContrato = "2", Sueldo = "1500000.00"
-            };
+            d.Trabajador = Trabajador();
             d.Numero = numero; d.Consecutivo = "1"; d.IdSoftware = "sw-1"; d.PIN = "12345"; d.Ambiente = 2; d.Simulacion = true;
             d.FechaIngreso = new DateTime(2020, 5, 4); d.FechaPagoIni = new DateTime(2026, 1, 1); d.FechaPagoFin = new DateTime(2026, 1, 31);
             d.FechaCargue = new DateTime(2026, 2, 2, 8, 15, 0); d.TiempoLaboradoEmpleado = "2070";
@@ -84,16 +86,6 @@ namespace EInvoice.Tests
             return Convert.ToBase64String(ms.ToArray());
         }
 
-        private static XmlDocument XmlFirmadoDelZip(string zip, string prefijo)
-        {
-            var bytes = Comun.UnicoDelZip(zip, out var nombre);
-            Assert.StartsWith(prefijo, nombre);
-            Assert.True(Comun.FirmaValida(bytes));
-            var doc = new XmlDocument();
-            using (var ms = new MemoryStream(bytes)) doc.Load(ms);
-            return doc;
-        }
-
         [Fact]
         public void Nomina_GenerarZip_FirmadaConCune102()
         {
@@ -101,7 +93,7 @@ namespace EInvoice.Tests
             nom.ListHED.Add(new NominaIndividualTypeDevengadosHED { Cantidad = "1", Porcentaje = "25.00", Pago = "15625.00" });
             nom.ListHED.Add(new NominaIndividualTypeDevengadosHED { Cantidad = "1", Porcentaje = "25.00", Pago = "15625.00" });
 
-            var doc = XmlFirmadoDelZip(nom.GenerarZip(Comun.Carpeta(), Comun.Certificado + ".p12"), "nom");
+            var doc = Comun.XmlFirmadoDelZip(nom.GenerarZip(Comun.Carpeta(), Comun.Certificado + ".p12"), "nom");
 
             Assert.Equal(Cune("NOM1", "102"), Attr(doc, "/n:NominaIndividual/n:InformacionGeneral/@CUNE"));
             Assert.Equal(Cune("NOM1", "102"), nom.CUNE);
@@ -120,7 +112,7 @@ namespace EInvoice.Tests
             aj.ListHED.Add(new HedAjuste { Cantidad = "1", Porcentaje = "25.00", Pago = "15625.00" });
             aj.AgregarAnexoXML("anexo.xml");
 
-            var doc = XmlFirmadoDelZip(aj.GenerarZip(Comun.Carpeta(), Comun.Certificado + ".p12"), "naj");
+            var doc = Comun.XmlFirmadoDelZip(aj.GenerarZip(Comun.Carpeta(), Comun.Certificado + ".p12"), "naj");
 
             Assert.Equal("1", doc.SelectSingleNode("/n:NominaIndividualDeAjuste/n:TipoNota", Ns(doc)).InnerText);
             const string r = "/n:NominaIndividualDeAjuste/n:Reemplazar/";
@@ -169,7 +161,7 @@ namespace EInvoice.Tests
                 (t, e) => { var a = NuevoAjuste(); a.Trabajador = t; a.Empleador = e; return a.GenerarAjusteNomEmpleado(); }
             })
             {
-                var trabajador = NuevaNomina().Trabajador;
+                var trabajador = Trabajador();
                 trabajador.Nombres = "Luis Carlos Andres";
                 var doc = Doc(generar(trabajador, Comun.Facturador()));
                 Assert.Equal(new[] { "Rojas", "Diaz", "Luis", "Carlos Andres" },

@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
 using System.Xml;
 using CymeZa.Clases.Ubl_XML;
 using CymeZa.Funciones;
+using Gma.QrCodeNet.Encoding;
+using Gma.QrCodeNet.Encoding.Windows.Render;
 using Xunit;
 
 namespace EInvoice.Tests
@@ -66,16 +70,16 @@ namespace EInvoice.Tests
         private static string Sha(string s) => Cifrado.toSHA384(s).ToLower();
 
         /// <summary>
-        /// Abre el zip, exige una sola entrada con el prefijo y devuelve el XML firmado ya verificado
+        /// La imagen QR del texto documentado: PNG de 500 px (credito) o JPEG de modulos de 5 px (debito)
         /// </summary>
-        private static XmlDocument XmlFirmadoDelZip(string zip, string prefijo)
+        private static string Qr(string numero, string valFac, string valIva, string valTot, string cude, bool png)
         {
-            var bytes = Comun.UnicoDelZip(zip, out var nombre);
-            Assert.StartsWith(prefijo, nombre);
-            Assert.True(Comun.FirmaValida(bytes));
-            var doc = new XmlDocument();
-            using (var ms = new MemoryStream(bytes)) doc.Load(ms);
-            return doc;
+            new QrEncoder(ErrorCorrectionLevel.L).TryEncode(string.Join(Environment.NewLine, "NumFac: " + numero, "FecFac: 2026-03-02", "Hora: 10:30:00", "NitFac: 900373115",
+                "DocAdq: 800197268", "ValFac: " + valFac, "ValIva: " + valIva, "ValOtroIm: ", "ValTolFac: " + valTot, "CUDE: " + cude), out var qr);
+            var ms = new MemoryStream();
+            if (png) new GraphicsRenderer(new FixedCodeSize(500, QuietZoneModules.Four), Brushes.Black, Brushes.White).WriteToStream(qr.Matrix, ImageFormat.Png, ms);
+            else new DrawingBrushRenderer(new FixedModuleSize(5, QuietZoneModules.Two)).WriteToStream(qr.Matrix, ImageFormatEnum.JPEG, ms);
+            return Convert.ToBase64String(ms.ToArray());
         }
 
         private static void ReferenciaALaFactura(XmlDocument doc, string codigo, string concepto)
@@ -93,14 +97,14 @@ namespace EInvoice.Tests
             nc.agregarImpuesto(Factura.TipoImpuesto.IVA, "19.00", "19000.00", "100000.00");
             nc.agregarProducto("P1", "Producto uno", "UND", "1.00", "100000.00", "100000.00", "0.00", "100000.00", "0.00", new List<Impuesto> { Iva("19000.00", "100000.00") });
 
-            var doc = XmlFirmadoDelZip(nc.GenerarZip(dir, Comun.Certificado + ".p12"), "nc");
+            var doc = Comun.XmlFirmadoDelZip(nc.GenerarZip(dir, Comun.Certificado + ".p12"), "nc");
 
             var cude = Sha("NC15" + "2026-03-0210:30:00" + "100000.00" + "0119000.00" + "030.00" + "119000.00" + "900373115" + "800197268" + "12345" + "1");
             Assert.Equal(new[] { cude }, Valores(doc, "/*/cbc:UUID"));
             Assert.Equal(cude, nc.UUID);
             ReferenciaALaFactura(doc, "1", "devolucion_bienes_servicios");
             Assert.Equal(new[] { "Producto uno" }, Valores(doc, "//cac:CreditNoteLine/cac:Item/cbc:Description"));
-            Assert.Equal(new byte[] { 0x89, 0x50, 0x4E, 0x47 }, Convert.FromBase64String(nc.getCUDE()).Take(4));
+            Assert.Equal(Qr("NC15", "100000.00", "19000.00", "119000.00", cude, true), nc.getCUDE());
         }
 
         [Fact]
@@ -113,13 +117,13 @@ namespace EInvoice.Tests
             nd.agregarConcepto(NotaDebito.TipoConcepto.Intereses);
             nd.agregarImpuesto(Factura.TipoImpuesto.IVA, "19.00", "950.00", "5000.00");
 
-            var doc = XmlFirmadoDelZip(nd.GenerarZip(dir), "nd");
+            var doc = Comun.XmlFirmadoDelZip(nd.GenerarZip(dir), "nd");
 
             var cude = Sha("ND7" + "2026-03-0210:30:00" + "5000.00" + "01950.00" + "030.00" + "5950.00" + "900373115" + "800197268" + "12345" + "1");
             Assert.Equal(new[] { cude }, Valores(doc, "/*/cbc:UUID"));
             ReferenciaALaFactura(doc, "1", "intereses");
             Assert.Equal(new[] { "950.00", "950.00" }, Valores(doc, "//cac:DebitNoteLine/cac:TaxTotal/cbc:TaxAmount|/*/cac:TaxTotal/cbc:TaxAmount"));
-            Assert.Equal(new byte[] { 0xFF, 0xD8 }, Convert.FromBase64String(nd.getCUDE()).Take(2));
+            Assert.Equal(Qr("ND7", "5000.00", "950.00", "5950.00", cude, false), nd.getCUDE());
         }
 
         [Fact]
