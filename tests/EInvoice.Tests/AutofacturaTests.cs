@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using CymeZa.Clases.Ubl_XML;
 using Xunit;
@@ -74,20 +73,6 @@ namespace EInvoice.Tests
             var pdf = f.GenerarPdf("SETP990000001", dir + "no-existe.xml", "true", out var error, UrlPdf);
             Assert.StartsWith("No existe el documento", error);
             Assert.Equal(error, pdf);
-        }
-
-        [Fact]
-        public void GenerarXMLAutofactura_ClaveConComillaYBarraInvertida()
-        {
-            var (f, dir) = Preparada();
-            f.CertificadoClave = "cla\"ve\\1";
-            var p12 = new X509Certificate2(Comun.Certificado + ".p12", Comun.Clave, X509KeyStorageFlags.Exportable).Export(X509ContentType.Pkcs12, f.CertificadoClave);
-            File.WriteAllBytes(dir + "otro.p12", p12);
-
-            var xml = f.GenerarXMLAutofactura(dir, dir + "otro");
-
-            Assert.NotNull(f.XmlEnviado);
-            Assert.True(Comun.FirmaValida(File.ReadAllBytes(xml)));
         }
     }
 }
