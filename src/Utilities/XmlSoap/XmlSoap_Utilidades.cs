@@ -208,13 +208,13 @@ namespace CymeZa.Utilities.XmlSoap
         {
             string resDianSoap = Resdian;
 
-            // XDocument.Parse throws on null or malformed input and this method has no catch, so
-            // those replies reach the caller as exceptions.
+            // A null reply (no answer) gives Codigo "-1". XDocument.Parse throws on malformed input
+            // and this method has no catch, so such replies reach the caller as exceptions.
             Respuesta respuestaDian = new Respuesta();
 
             ///Lectura de Respuesta Dian
 
-            var xmlEncabezado = XDocument.Parse(resDianSoap);
+            var xmlEncabezado = resDianSoap == null ? null : XDocument.Parse(resDianSoap);
             
             if (xmlEncabezado != null)
             {
