@@ -242,8 +242,9 @@ namespace CymeZa.Dian_UBL.AjustesdeNomina
         [XmlElement("VacacionesCompensadas")] public NominaIndividualDeAjusteTypeReemplazarDevengadosVacacionesVacacionesCompensadas[] VacacionesCompensadas { get; set; }
     }
 
+    /// <summary>Periodo con fechas opcionales, cantidad de dias y pago (vacaciones, incapacidades, licencias)</summary>
     [XmlType(Namespace = Ns.Doc)]
-    public class NominaIndividualDeAjusteTypeReemplazarDevengadosVacacionesVacacionesComunes
+    public abstract class NominaIndividualDeAjusteTypeReemplazarDevengadosPeriodo
     {
         [XmlAttribute(DataType = "date")] public DateTime FechaInicio { get; set; }
         [XmlIgnore] public bool FechaInicioSpecified { get { return FechaInicio != default(DateTime); } set { } }
@@ -252,6 +253,8 @@ namespace CymeZa.Dian_UBL.AjustesdeNomina
         [XmlAttribute] public string Cantidad { get; set; }
         [XmlAttribute] public string Pago { get; set; }
     }
+
+    [XmlType(Namespace = Ns.Doc)] public class NominaIndividualDeAjusteTypeReemplazarDevengadosVacacionesVacacionesComunes : NominaIndividualDeAjusteTypeReemplazarDevengadosPeriodo { }
 
     [XmlType(Namespace = Ns.Doc)]
     public class NominaIndividualDeAjusteTypeReemplazarDevengadosVacacionesVacacionesCompensadas
@@ -278,15 +281,9 @@ namespace CymeZa.Dian_UBL.AjustesdeNomina
     }
 
     [XmlType(Namespace = Ns.Doc)]
-    public class NominaIndividualDeAjusteTypeReemplazarDevengadosIncapacidad
+    public class NominaIndividualDeAjusteTypeReemplazarDevengadosIncapacidad : NominaIndividualDeAjusteTypeReemplazarDevengadosPeriodo
     {
-        [XmlAttribute(DataType = "date")] public DateTime FechaInicio { get; set; }
-        [XmlIgnore] public bool FechaInicioSpecified { get { return FechaInicio != default(DateTime); } set { } }
-        [XmlAttribute(DataType = "date")] public DateTime FechaFin { get; set; }
-        [XmlIgnore] public bool FechaFinSpecified { get { return FechaFin != default(DateTime); } set { } }
-        [XmlAttribute] public string Cantidad { get; set; }
         [XmlAttribute] public string Tipo { get; set; }
-        [XmlAttribute] public string Pago { get; set; }
     }
 
     [XmlType(Namespace = Ns.Doc)]
@@ -297,27 +294,9 @@ namespace CymeZa.Dian_UBL.AjustesdeNomina
         [XmlElement("LicenciaNR")] public NominaIndividualDeAjusteTypeReemplazarDevengadosLicenciasLicenciaNR[] LicenciaNR { get; set; }
     }
 
-    [XmlType(Namespace = Ns.Doc)]
-    public class NominaIndividualDeAjusteTypeReemplazarDevengadosLicenciasLicenciaMP
-    {
-        [XmlAttribute(DataType = "date")] public DateTime FechaInicio { get; set; }
-        [XmlIgnore] public bool FechaInicioSpecified { get { return FechaInicio != default(DateTime); } set { } }
-        [XmlAttribute(DataType = "date")] public DateTime FechaFin { get; set; }
-        [XmlIgnore] public bool FechaFinSpecified { get { return FechaFin != default(DateTime); } set { } }
-        [XmlAttribute] public string Cantidad { get; set; }
-        [XmlAttribute] public string Pago { get; set; }
-    }
+    [XmlType(Namespace = Ns.Doc)] public class NominaIndividualDeAjusteTypeReemplazarDevengadosLicenciasLicenciaMP : NominaIndividualDeAjusteTypeReemplazarDevengadosPeriodo { }
 
-    [XmlType(Namespace = Ns.Doc)]
-    public class NominaIndividualDeAjusteTypeReemplazarDevengadosLicenciasLicenciaR
-    {
-        [XmlAttribute(DataType = "date")] public DateTime FechaInicio { get; set; }
-        [XmlIgnore] public bool FechaInicioSpecified { get { return FechaInicio != default(DateTime); } set { } }
-        [XmlAttribute(DataType = "date")] public DateTime FechaFin { get; set; }
-        [XmlIgnore] public bool FechaFinSpecified { get { return FechaFin != default(DateTime); } set { } }
-        [XmlAttribute] public string Cantidad { get; set; }
-        [XmlAttribute] public string Pago { get; set; }
-    }
+    [XmlType(Namespace = Ns.Doc)] public class NominaIndividualDeAjusteTypeReemplazarDevengadosLicenciasLicenciaR : NominaIndividualDeAjusteTypeReemplazarDevengadosPeriodo { }
 
     [XmlType(Namespace = Ns.Doc)]
     public class NominaIndividualDeAjusteTypeReemplazarDevengadosLicenciasLicenciaNR

@@ -233,8 +233,9 @@ namespace CymeZa.Dian_UBL.NominaIndividual
         [XmlElement("VacacionesCompensadas")] public NominaIndividualTypeDevengadosVacacionesVacacionesCompensadas[] VacacionesCompensadas { get; set; }
     }
 
+    /// <summary>Periodo con fechas opcionales, cantidad de dias y pago (vacaciones, incapacidades, licencias)</summary>
     [XmlType(Namespace = Ns.Doc)]
-    public class NominaIndividualTypeDevengadosVacacionesVacacionesComunes
+    public abstract class NominaIndividualTypeDevengadosPeriodo
     {
         [XmlAttribute(DataType = "date")] public DateTime FechaInicio { get; set; }
         [XmlIgnore] public bool FechaInicioSpecified { get { return FechaInicio != default(DateTime); } set { } }
@@ -243,6 +244,8 @@ namespace CymeZa.Dian_UBL.NominaIndividual
         [XmlAttribute] public string Cantidad { get; set; }
         [XmlAttribute] public string Pago { get; set; }
     }
+
+    [XmlType(Namespace = Ns.Doc)] public class NominaIndividualTypeDevengadosVacacionesVacacionesComunes : NominaIndividualTypeDevengadosPeriodo { }
 
     [XmlType(Namespace = Ns.Doc)]
     public class NominaIndividualTypeDevengadosVacacionesVacacionesCompensadas
@@ -269,15 +272,9 @@ namespace CymeZa.Dian_UBL.NominaIndividual
     }
 
     [XmlType(Namespace = Ns.Doc)]
-    public class NominaIndividualTypeDevengadosIncapacidad
+    public class NominaIndividualTypeDevengadosIncapacidad : NominaIndividualTypeDevengadosPeriodo
     {
-        [XmlAttribute(DataType = "date")] public DateTime FechaInicio { get; set; }
-        [XmlIgnore] public bool FechaInicioSpecified { get { return FechaInicio != default(DateTime); } set { } }
-        [XmlAttribute(DataType = "date")] public DateTime FechaFin { get; set; }
-        [XmlIgnore] public bool FechaFinSpecified { get { return FechaFin != default(DateTime); } set { } }
-        [XmlAttribute] public string Cantidad { get; set; }
         [XmlAttribute] public string Tipo { get; set; }
-        [XmlAttribute] public string Pago { get; set; }
     }
 
     [XmlType(Namespace = Ns.Doc)]
@@ -288,27 +285,9 @@ namespace CymeZa.Dian_UBL.NominaIndividual
         [XmlElement("LicenciaNR")] public NominaIndividualTypeDevengadosLicenciasLicenciaNR[] LicenciaNR { get; set; }
     }
 
-    [XmlType(Namespace = Ns.Doc)]
-    public class NominaIndividualTypeDevengadosLicenciasLicenciaMP
-    {
-        [XmlAttribute(DataType = "date")] public DateTime FechaInicio { get; set; }
-        [XmlIgnore] public bool FechaInicioSpecified { get { return FechaInicio != default(DateTime); } set { } }
-        [XmlAttribute(DataType = "date")] public DateTime FechaFin { get; set; }
-        [XmlIgnore] public bool FechaFinSpecified { get { return FechaFin != default(DateTime); } set { } }
-        [XmlAttribute] public string Cantidad { get; set; }
-        [XmlAttribute] public string Pago { get; set; }
-    }
+    [XmlType(Namespace = Ns.Doc)] public class NominaIndividualTypeDevengadosLicenciasLicenciaMP : NominaIndividualTypeDevengadosPeriodo { }
 
-    [XmlType(Namespace = Ns.Doc)]
-    public class NominaIndividualTypeDevengadosLicenciasLicenciaR
-    {
-        [XmlAttribute(DataType = "date")] public DateTime FechaInicio { get; set; }
-        [XmlIgnore] public bool FechaInicioSpecified { get { return FechaInicio != default(DateTime); } set { } }
-        [XmlAttribute(DataType = "date")] public DateTime FechaFin { get; set; }
-        [XmlIgnore] public bool FechaFinSpecified { get { return FechaFin != default(DateTime); } set { } }
-        [XmlAttribute] public string Cantidad { get; set; }
-        [XmlAttribute] public string Pago { get; set; }
-    }
+    [XmlType(Namespace = Ns.Doc)] public class NominaIndividualTypeDevengadosLicenciasLicenciaR : NominaIndividualTypeDevengadosPeriodo { }
 
     [XmlType(Namespace = Ns.Doc)]
     public class NominaIndividualTypeDevengadosLicenciasLicenciaNR
