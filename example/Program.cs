@@ -17,7 +17,7 @@ class Programa
 
         var facturador = new Tercero
         {
-            Nit = "900373115", DVNit = "4", TipDoc = "N", TipPersonaJ = "1", RazonSocial = "Facturador SAS",
+            Nit = "900373115", DVNit = "3", TipDoc = "N", TipPersonaJ = "1", RazonSocial = "Facturador SAS",
             IdLocalidad = "11001", Localidad = "Bogotá", PostalZone = "110111", IdDepartamento = "11", Departamento = "Bogotá",
             Direccion = "Calle 1", CodPaisISO = "CO", Pais = "Colombia", TaxLevelCode = "O-13", Email = "facturador@example.com"
         };
@@ -36,7 +36,7 @@ class Programa
         {
             Proveedor = facturador, Cliente = cliente, NitFacturadorE = facturador.Nit, Consecutivo = "SETP990000001",
             TipDoc = "fvc", ModalidadFact = "ventas", FechaCargue = DateTime.Now, Fecha = DateTime.Today, FechaVence = DateTime.Today.AddDays(30),
-            FormaPago = 1, MedioPago = "EFE", CertificadoClave = "prueba123",
+            FormaPago = 1, MedioPago = "10", CertificadoClave = "prueba123",
             _LineExtensionAmount = "1500.00", _TaxExclusiveAmount = "1000.00", _TaxInclusiveAmount = "1690.00", _PayableAmount = "1690.00"
         };
         var iva = new Impuesto { IdImpuesto = "01", VrPorcentaje = "19.00", VrImpuesto = "190.00", BaseImpuesto = "1000.00" };

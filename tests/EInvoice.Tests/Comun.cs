@@ -37,7 +37,7 @@ namespace EInvoice.Tests
         {
             return new Tercero
             {
-                Nit = "900373115", DVNit = "4", TipDoc = "N", TipPersonaJ = "1", RazonSocial = "Facturador SAS",
+                Nit = "900373115", DVNit = "3", TipDoc = "N", TipPersonaJ = "1", RazonSocial = "Facturador SAS",
                 IdLocalidad = "11001", Localidad = "Bogotá", PostalZone = "110111", IdDepartamento = "11", Departamento = "Bogotá",
                 Direccion = "Calle 1", CodPaisISO = "CO", Pais = "Colombia", TaxLevelCode = "O-13", TaxLevelCodeLName = "48",
                 Telefono = "6010000", Email = "facturador@example.com", PrimerNombre = "Ana", SegundoNombre = "Maria", Apellidos = "Perez Gomez"

@@ -527,7 +527,17 @@ namespace CymeZa.Utilities.XmlSoap
         {
             try
             {
-                byte[] archivo = Encoding.UTF8.GetBytes(xml);
+                XmlDocument xmlDocument = new XmlDocument();
+                xmlDocument.LoadXml(xml);
+
+
+                // This path is positional: it takes the first child three levels below the root
+                // and removes that node's first child. Any change in element order or extra
+                // whitespace nodes at those levels changes which node is removed.
+                XmlNode xmlNode = xmlDocument.DocumentElement.ChildNodes[0].ChildNodes[0].ChildNodes[0];
+                xmlNode.RemoveChild(xmlNode.ChildNodes[0]);
+
+                byte[] archivo = Encoding.UTF8.GetBytes(xmlDocument.InnerXml);
 
                 eFacturacionColombia_V2.Firma.FirmaElectronica Firmar = new eFacturacionColombia_V2.Firma.FirmaElectronica();
 
@@ -537,18 +547,7 @@ namespace CymeZa.Utilities.XmlSoap
                 Firmar.ClaveCertificado = claveCertificado;
                 byte[] salida = Firmar.FirmarAttachedDocument(archivo, DateTime.Now, 1);
 
-
-                XmlDocument xmlDocument = new XmlDocument();
-                xmlDocument.LoadXml(Encoding.UTF8.GetString(salida));
-
-
-                // This path is positional: it takes the first child three levels below the root
-                // and removes that node's first child. Any change in element order or extra
-                // whitespace nodes at those levels changes which node is removed.
-                XmlNode xmlNode = xmlDocument.DocumentElement.ChildNodes[0].ChildNodes[0].ChildNodes[0];
-                xmlNode.RemoveChild(xmlNode.ChildNodes[0]);
-
-                return xmlDocument.InnerXml;
+                return Encoding.UTF8.GetString(salida);
 
             }
             catch (Exception)
