@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Xml;
 using CymeZa.Clases.Ubl_XML;
@@ -128,7 +129,7 @@ namespace EInvoice.Tests
         }
 
         /// <summary>
-        /// Carga el XML firmado y verifica su firma XML-DSig
+        /// Carga el XML firmado y verifica su firma XML-DSig con el certificado de prueba
         /// </summary>
         public static bool FirmaValida(byte[] xml)
         {
@@ -137,7 +138,7 @@ namespace EInvoice.Tests
             var firma = doc.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl).OfType<XmlElement>().Single();
             var signed = new SignedXml(doc);
             signed.LoadXml(firma);
-            return signed.CheckSignature();
+            return signed.CheckSignature(new X509Certificate2(Certificado + ".p12", Clave), true);
         }
     }
 }

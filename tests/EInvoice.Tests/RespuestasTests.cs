@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Security.Cryptography.Xml;
-using System.Security.Cryptography.X509Certificates;
+using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using CymeZa.Utilities.XmlSoap;
@@ -48,11 +48,10 @@ namespace EInvoice.Tests
             Assert.Equal(new[] { "900373115", "800197268" }, new[] { V("CompanyID"), V("CompanyID", 1) });
             Assert.Equal(new[] { FacturaAceptada.Xml, factura.NodoRespuesta }, new[] { V("Description"), V("Description", 1) });
 
-            var firmado = new XmlDocument { PreserveWhitespace = true };
-            firmado.LoadXml(Soap.FirmarAttachedDocument(contenedor, Comun.Certificado, Comun.Clave));
-            var firma = new SignedXml(firmado);
-            firma.LoadXml((XmlElement)firmado.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[0]);
-            Assert.True(firma.CheckSignature(new X509Certificate2(Comun.Certificado + ".p12", Comun.Clave), true));
+            var texto = Soap.FirmarAttachedDocument(contenedor, Comun.Certificado, Comun.Clave);
+            Assert.True(Comun.FirmaValida(Encoding.UTF8.GetBytes(texto)));
+            var firmado = new XmlDocument();
+            firmado.LoadXml(texto);
             Assert.Empty(firmado.GetElementsByTagName("u"));
             var contenido = firmado.GetElementsByTagName("ExtensionContent", "urn:oasis:names:specification:ubl:schema:xsd:CommonExtensionComponents-2").Cast<XmlNode>().Single();
             Assert.Equal(new[] { SignedXml.XmlDsigNamespaceUrl + "Signature" }, contenido.ChildNodes.Cast<XmlNode>().Select(n => n.NamespaceURI + n.LocalName));
