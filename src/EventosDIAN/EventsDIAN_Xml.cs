@@ -402,7 +402,9 @@ namespace CymeZa.EventosDIAN
             string hora = DateTime.Now.ToString("HH:mm:ssK");
             // Argument order is sender then receiver: the issuer's number, then 800197268.
             // data.Evento must already hold the tacit acceptance code, because the switch in
-            // EventosDian is not used here.
+            // EventosDian is not used here. data.CUDE comes in with the CUDE of the goods receipt
+            // event, which the note quotes, and goes out with this event's own CUDE.
+            string cudeRecibo = data.CUDE;
             data.CUDE = GeneralUtil.CalcularCude(tipoEvento, data.Facturador.NumeroDocumento, "800197268", data.Evento, data.PrefijoDocumento, data.ConsecutivoFactura, data.PinSoftware,fecha,hora, data.tipoDocumento);
             /*----------------------------------------------------------------------------------------------------------------------------------------------------------------------*/
             dataAtributos.Add(new SetAtributeModel() {name = "xmlns", value = "urn:oasis:names:specification:ubl:schema:xsd:ApplicationResponse-2" });
@@ -484,10 +486,10 @@ namespace CymeZa.EventosDIAN
             Xml.CreateElementForBody("cbc", "IssueDate", "xmlns:cbc",0, null, fecha);
             Xml.CreateElementForBody("cbc", "IssueTime", "xmlns:cbc",0, null, hora);
 
-            // The note quotes this event's own CUDE, so it must be built after CalcularCude. The
-            // client's name, document type description and number come from data.Cliente.
+            // The note quotes the goods receipt CUDE given by the caller. The client's name,
+            // document type description and number come from data.Cliente.
             string note = string.Format("Manifiesto bajo la gravedad de juramento que transcurridos 3 días hábiles contados desde la creación del Recibo de bienes y servicios {0} con CUDE {1}, el adquirente {2} identificado con {3} {4} " +
-                "no manifestó expresamente la aceptación o rechazo de la referida factura, ni reclamó en contra de su contenido.", data.PrefijoDocumento + data.ConsecutivoFactura, data.CUDE, data.Cliente.RazonSocial, data.Cliente.DescripcionTipoDoc, data.Cliente.NumeroDocumento); 
+                "no manifestó expresamente la aceptación o rechazo de la referida factura, ni reclamó en contra de su contenido.", data.PrefijoDocumento + data.ConsecutivoFactura, cudeRecibo, data.Cliente.RazonSocial, data.Cliente.DescripcionTipoDoc, data.Cliente.NumeroDocumento); 
 
             Xml.CreateElementForBody("cbc", "Note", "xmlns:cbc",0, null, note);
 

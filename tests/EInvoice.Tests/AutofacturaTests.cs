@@ -35,6 +35,15 @@ namespace EInvoice.Tests
         }
 
         [Fact]
+        public void GenerarXMLAutofactura_SinCertificado_FirmaConElDeLaCarpeta()
+        {
+            var dir = Comun.CarpetaConCertificado();
+            Directory.CreateDirectory(dir + "FactInvoice");
+
+            Assert.True(Comun.FirmaValida(File.ReadAllBytes(Comun.NuevaFactura().GenerarXMLAutofactura(dir))));
+        }
+
+        [Fact]
         public void GenerarPdf_YAntiguo_DevuelvenUnPdf()
         {
             var (f, dir) = Preparada();
@@ -61,13 +70,16 @@ namespace EInvoice.Tests
             f.CertificadoClave = "clave-errada";
             f.XmlEnviado = "previo";
 
-            var xml = f.GenerarXMLAutofactura(dir, Comun.Certificado);
+            var fallo = Assert.Throws<Exception>(() => f.GenerarXMLAutofactura(dir, Comun.Certificado));
 
-            // The signer's error is logged; the file stays unsigned and XmlEnviado unchanged.
+            // The signer's error is logged and reaches the caller; the file stays unsigned and
+            // XmlEnviado unchanged.
+            var xml = Path.Combine(dir, "FactInvoice", "900373115", f.NameArchivo + ".xml");
             Assert.Equal("previo", f.XmlEnviado);
             Assert.DoesNotContain("Signature", File.ReadAllText(xml));
             var log = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log.txt"));
             var errorFirma = (string)Newtonsoft.Json.Linq.JObject.Parse(f.ConsumirWSFirmarFactura("clave-errada", xml, Comun.Certificado))["Error"];
+            Assert.Equal(errorFirma, fallo.Message);
             Assert.Contains("System.Exception: " + errorFirma, log);
 
             var pdf = f.GenerarPdf("SETP990000001", dir + "no-existe.xml", "true", out var error, UrlPdf);

@@ -11,6 +11,12 @@ using CymeZa.Clases.Ubl_XML;
 namespace EInvoice.Tests
 {
     /// <summary>
+    /// Las clases que cambian la carpeta de trabajo del proceso corren solas, despues de las demas
+    /// </summary>
+    [Xunit.CollectionDefinition(nameof(CarpetaDeTrabajo), DisableParallelization = true)]
+    public class CarpetaDeTrabajo { }
+
+    /// <summary>
     /// Datos y utilidades compartidos por las pruebas: carpetas temporales, el certificado de
     /// prueba, terceros y resolucion de ejemplo, y la verificacion de firmas.
     /// </summary>
@@ -27,6 +33,30 @@ namespace EInvoice.Tests
             var dir = Path.Combine(Path.GetTempPath(), "einvoice-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
             Directory.CreateDirectory(dir);
             return dir;
+        }
+
+        /// <summary>
+        /// Carpeta temporal con el certificado de prueba en Library\Certificado.p12, donde lo buscan
+        /// los documentos a los que no se da ruta de certificado
+        /// </summary>
+        public static string CarpetaConCertificado()
+        {
+            var dir = Carpeta();
+            Directory.CreateDirectory(dir + "Library");
+            File.Copy(Certificado + ".p12", Path.Combine(dir, "Library", "Certificado.p12"));
+            return dir;
+        }
+
+        /// <summary>
+        /// Corre la accion con la carpeta de trabajo fuera de la carpeta principal, como la de un
+        /// programa anfitrion, y devuelve lo que ella devuelve
+        /// </summary>
+        public static T DesdeOtraCarpeta<T>(Func<T> accion)
+        {
+            var previa = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = Carpeta();
+            try { return accion(); }
+            finally { Environment.CurrentDirectory = previa; }
         }
 
         public static void IniciarServicios()

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Xml.Linq;
 using CymeZa.Clases.SOAP_XML;
@@ -106,13 +107,19 @@ namespace EInvoice.Tests
         [Fact]
         public void EventoDianAceptacionTacita_Aceptada()
         {
+            var recibo = FacturaAceptada.Evento("032");
+            Assert.Equal(Aceptado, new EventsDIAN_Xml().EventosDian(recibo, Comun.Carpeta()));
             var tacita = FacturaAceptada.Evento("034");
+            tacita.CUDE = recibo.CUDE;
 
             var rp = new EventsDIAN_Xml().EventoDianAceptacionTacita(tacita, Comun.Carpeta());
 
             Assert.True(rp.IsValid);
             Assert.Equal(new[] { "00", Aceptado, tacita.CUDE }, new[] { rp.Codigo, rp.Comentario, rp.CUFE });
             Assert.Contains(">ACT990000777<", FacturaAceptada.Decodificar(rp.NodoRespuesta, "XmlBase64Bytes"));
+            // The sworn note quotes the goods receipt the caller passed in, not the tacit event itself.
+            var enviado = FacturaAceptada.Decodificar(new EventsDIAN_Xml().GetXmlByCufeDian(tacita.CUDE, Url, Comun.Certificado, Comun.Clave, Xamp), "XmlBytesBase64");
+            Assert.Contains("Recibo de bienes y servicios SETP990000777 con CUDE " + recibo.CUDE + ", el adquirente Cliente SA", enviado);
         }
 
         [Fact]
@@ -162,6 +169,11 @@ namespace EInvoice.Tests
             var seguridad = XDocument.Parse(firmado).Descendants().Single(e => e.Name.LocalName == "Security");
             Assert.Equal(new[] { "Timestamp", "BinarySecurityToken", "Signature" }, seguridad.Elements().Select(e => e.Name.LocalName));
             Assert.Contains("<wcf:GetStatus><wcf:trackId>clave</wcf:trackId><wcf:fileName /></wcf:GetStatus>", firmado);
+            // A password with a double quote and a backslash reaches the signer intact.
+            const string clave = "cla\"ve\\1";
+            var certificado = Path.Combine(Comun.Carpeta(), "certificado");
+            File.WriteAllBytes(certificado + ".p12", new X509Certificate2(Comun.Certificado + ".p12", Comun.Clave, X509KeyStorageFlags.Exportable).Export(X509ContentType.Pkcs12, clave));
+            Assert.Equal(Url, V(s.GetXmlSoap("GetStatus", tags, accion, Url, certificado, clave, Xamp), "To"));
             Assert.Equal("<soap:Envelope xmlns:soap=\"http://www.w3.org/2003/05/soap-envelope\" xmlns:wcf=\"http://wcf.dian.colombia\"><soap:Header />" +
                 "<soap:Body><wcf:SendNominaSync><wcf:trackId>clave</wcf:trackId><wcf:fileName /></wcf:SendNominaSync></soap:Body></soap:Envelope>",
                 s.CrearXMLSoapAjusteNomina("SendNominaSync", tags));

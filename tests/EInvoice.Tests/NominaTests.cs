@@ -13,6 +13,7 @@ using HedAjuste = CymeZa.Dian_UBL.AjustesdeNomina.NominaIndividualDeAjusteTypeRe
 
 namespace EInvoice.Tests
 {
+    [Collection(nameof(CarpetaDeTrabajo))]
     public class NominaTests
     {
         private const string Deveng = "1693250.00", Deducc = "120000.00", Comprob = "1573250.00";
@@ -72,7 +73,13 @@ namespace EInvoice.Tests
         private static string Attr(XmlDocument doc, string xpath) => doc.SelectSingleNode(xpath, Ns(doc))?.Value;
 
         private static string Cune(string numero, string tipo) =>
-            Cifrado.toSHA384(numero + "2026-02-02" + "08:15:00" + Deveng + Deducc + Comprob + "900373115" + "E1" + tipo + "12345" + "2").ToLower();
+            Cifrado.toSHA384(numero + "2026-02-02" + "08:15:00" + Deveng + Deducc + Comprob + "900373115" + "1020304050" + tipo + "12345" + "2").ToLower();
+
+        /// <summary>
+        /// Las notas repiten las entradas del CUNE sin el PIN del software
+        /// </summary>
+        private static string Notas(string numero, string tipo) =>
+            numero + "-2026-02-02-08:15:00-" + Deveng + "-" + Deducc + "-" + Comprob + "-900373115-1020304050-" + tipo + "-2";
 
         /// <summary>
         /// La imagen QR que debe salir del texto documentado (JPEG, modulos de 5 px, margen de 2)
@@ -80,7 +87,7 @@ namespace EInvoice.Tests
         private static string Qr(string numero, string tipo)
         {
             new QrEncoder(ErrorCorrectionLevel.L).TryEncode("NumNE: " + numero + "FecNE:2026-02-02HorNE:08:15:00ValDev:" + Deveng + "ValDed:" + Deducc + "ValToINE:" + Comprob +
-                "NitNE:900373115DocEmp:E1TipoXML:" + tipo + "Software-Pin12345TipAmb:2", out var qr);
+                "NitNE:900373115DocEmp:1020304050TipoXML:" + tipo + "TipAmb:2", out var qr);
             var ms = new MemoryStream();
             new DrawingBrushRenderer(new FixedModuleSize(5, QuietZoneModules.Two)).WriteToStream(qr.Matrix, ImageFormatEnum.JPEG, ms);
             return Convert.ToBase64String(ms.ToArray());
@@ -102,6 +109,7 @@ namespace EInvoice.Tests
             Assert.Equal("60000.00", Attr(doc, "//n:Deducciones/n:Salud/@Deduccion"));
             Assert.Equal("60000.00", Attr(doc, "//n:Deducciones/n:FondoPension/@Deduccion"));
             Assert.Equal(Qr("NOM1", "102"), nom.getQRImg());
+            Assert.Equal(Notas("NOM1", "102"), doc.SelectSingleNode("//n:Notas", Ns(doc)).InnerText);
         }
 
         [Fact]
@@ -123,6 +131,21 @@ namespace EInvoice.Tests
             Assert.Equal(Cune("NAJ1", "103"), aj.CUNE);
             Assert.Equal(2, doc.SelectNodes(r + "n:Devengados/n:HEDs/n:HED", Ns(doc)).Count);
             Assert.Equal(Qr("NAJ1", "103"), aj.getQRImg());
+            Assert.Equal(Notas("NAJ1", "103"), doc.SelectSingleNode("//n:Notas", Ns(doc)).InnerText);
+        }
+
+        [Fact]
+        public void Nomina_SinCarpetaNiCertificado_FirmaConElCertificadoDeLaCarpetaPrincipal()
+        {
+            Assert.True(Comun.FirmaValida(File.ReadAllBytes(Comun.DesdeOtraCarpeta(() => NuevaNomina().GenerarXML()))));
+        }
+
+        [Fact]
+        public void Nomina_FirmaFallida_LlegaAlLlamador()
+        {
+            var nom = NuevaNomina();
+            nom.CertificadoClave = "otra";
+            Assert.ThrowsAny<Exception>(() => nom.GenerarZip(Comun.Carpeta(), Comun.Certificado + ".p12"));
         }
 
         [Fact]

@@ -13,6 +13,7 @@ using Xunit;
 
 namespace EInvoice.Tests
 {
+    [Collection(nameof(CarpetaDeTrabajo))]
     public class NotasTests
     {
         private static readonly DateTime Cargue = new DateTime(2026, 3, 2, 10, 30, 0);
@@ -99,7 +100,7 @@ namespace EInvoice.Tests
 
             var doc = Comun.XmlFirmadoDelZip(nc.GenerarZip(dir, Comun.Certificado + ".p12"), "nc");
 
-            var cude = Sha("NC15" + "2026-03-0210:30:00" + "100000.00" + "0119000.00" + "030.00" + "119000.00" + "900373115" + "800197268" + "12345" + "1");
+            var cude = Sha("NC15" + "2026-03-0210:30:00" + "100000.00" + "0119000.00" + "040.00" + "030.00" + "119000.00" + "900373115" + "800197268" + "12345" + "1");
             Assert.Equal(new[] { cude }, Valores(doc, "/*/cbc:UUID"));
             Assert.Equal(cude, nc.UUID);
             ReferenciaALaFactura(doc, "1", "devolucion_bienes_servicios");
@@ -110,16 +111,14 @@ namespace EInvoice.Tests
         [Fact]
         public void NotaDebito_GenerarZip_FirmadaConCudeYFactura()
         {
-            var dir = Comun.Carpeta();
-            Directory.CreateDirectory(dir + "Library");
-            File.Copy(Comun.Certificado + ".p12", Path.Combine(dir, "Library", "Certificado.p12"));
+            var dir = Comun.CarpetaConCertificado();
             var nd = Debito();
             nd.agregarConcepto(NotaDebito.TipoConcepto.Intereses);
             nd.agregarImpuesto(Factura.TipoImpuesto.IVA, "19.00", "950.00", "5000.00");
 
             var doc = Comun.XmlFirmadoDelZip(nd.GenerarZip(dir), "nd");
 
-            var cude = Sha("ND7" + "2026-03-0210:30:00" + "5000.00" + "01950.00" + "030.00" + "5950.00" + "900373115" + "800197268" + "12345" + "1");
+            var cude = Sha("ND7" + "2026-03-0210:30:00" + "5000.00" + "01950.00" + "040.00" + "030.00" + "5950.00" + "900373115" + "800197268" + "12345" + "1");
             Assert.Equal(new[] { cude }, Valores(doc, "/*/cbc:UUID"));
             ReferenciaALaFactura(doc, "1", "intereses");
             Assert.Equal(new[] { "950.00", "950.00" }, Valores(doc, "//cac:DebitNoteLine/cac:TaxTotal/cbc:TaxAmount|/*/cac:TaxTotal/cbc:TaxAmount"));
@@ -203,11 +202,11 @@ namespace EInvoice.Tests
         [Fact]
         public void Cude_ImpuestoFaltante()
         {
-            // Sin 03 entra "030.00"; sin 01 ni 04 no entra nada; con 03 entra su codigo y valor
+            // Un impuesto 01, 04 o 03 que falta entra con su codigo y "0.00"; el presente, con su codigo y valor
             var nc = Credito("NCF");
             nc.agregarConcepto(NotaCredito.TipoConcepto.AnulacionFactura);
             nc.GenerarNota();
-            Assert.Equal(Sha("NC15" + "2026-03-0210:30:00" + "100000.00" + "030.00" + "119000.00" + "900373115" + "800197268" + "12345" + "1"), nc.UUID);
+            Assert.Equal(Sha("NC15" + "2026-03-0210:30:00" + "100000.00" + "010.00" + "040.00" + "030.00" + "119000.00" + "900373115" + "800197268" + "12345" + "1"), nc.UUID);
 
             var nd = Debito();
             nd.Simulacion = true;
@@ -215,9 +214,35 @@ namespace EInvoice.Tests
             nd.agregarImpuesto(Factura.TipoImpuesto.ReteICA, "0.30", "15.00", "5000.00");
             nd.agregarImpuesto(Factura.TipoImpuesto.ImpoConsumo, "8.00", "400.00", "5000.00");
             var doc = Doc(nd.GenerarNota());
-            var cude = Sha("ND7" + "2026-03-0210:30:00" + "5000.00" + "04400.00" + "0315.00" + "5950.00" + "900373115" + "800197268" + "12345" + "2");
+            var cude = Sha("ND7" + "2026-03-0210:30:00" + "5000.00" + "010.00" + "04400.00" + "0315.00" + "5950.00" + "900373115" + "800197268" + "12345" + "2");
             Assert.Equal(new[] { cude }, Valores(doc, "/*/cbc:UUID"));
             Assert.Equal("2", doc.SelectSingleNode("/*/cbc:UUID/@schemeID", Ns(doc)).Value);
+        }
+
+        private static (NotaCredito, NotaDebito) AnulacionEIntereses()
+        {
+            var nc = Credito("NCF");
+            nc.agregarConcepto(NotaCredito.TipoConcepto.AnulacionFactura);
+            var nd = Debito();
+            nd.agregarConcepto(NotaDebito.TipoConcepto.Intereses);
+            return (nc, nd);
+        }
+
+        [Fact]
+        public void Notas_SinCarpeta_FirmanConElCertificadoDeLaCarpetaPrincipal()
+        {
+            var (nc, nd) = AnulacionEIntereses();
+            Assert.True(Comun.FirmaValida(File.ReadAllBytes(Comun.DesdeOtraCarpeta(() => nc.GenerarXML()))));
+            Assert.True(Comun.FirmaValida(File.ReadAllBytes(Comun.DesdeOtraCarpeta(() => nd.GenerarXML()))));
+        }
+
+        [Fact]
+        public void Notas_FirmaFallida_LlegaAlLlamador()
+        {
+            var (nc, nd) = AnulacionEIntereses();
+            nc.CertificadoClave = nd.CertificadoClave = "otra";
+            Assert.ThrowsAny<Exception>(() => nc.GenerarZip(Comun.Carpeta(), Comun.Certificado + ".p12"));
+            Assert.ThrowsAny<Exception>(() => nd.GenerarZip(Comun.CarpetaConCertificado()));
         }
     }
 }

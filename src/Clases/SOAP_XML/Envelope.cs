@@ -337,8 +337,8 @@ namespace CymeZa.Clases.SOAP_XML
         }
 
         /// <summary>
-        /// This is the legacy send. Any failure while building or sending is swallowed and leaves
-        /// an empty Respuesta. A reply that cannot be read gives Codigo "-1" with the raw response
+        /// This is the legacy send. A failure while building or sending gives Codigo "-1" with the
+        /// exception message. A reply that cannot be read gives Codigo "-1" with the raw response
         /// as Comentario.
         /// </summary>
         public Respuesta Enviar()
@@ -369,8 +369,10 @@ namespace CymeZa.Clases.SOAP_XML
                 }
                 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                soapResponse.Codigo = "-1";
+                soapResponse.Comentario = "Error en el proceso de envío, Mensaje de error: " + ex.Message;
             }
             return soapResponse;
         }

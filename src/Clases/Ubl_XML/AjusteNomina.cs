@@ -140,8 +140,7 @@ namespace CymeZa.Clases.Ubl_XML
         /// property is read with Count, so each must be non-null even when empty; an empty list
         /// becomes a null array, so its element is left out. Common vacations are deduplicated on
         /// quantity, start, end and payment, and compensated ones on quantity and payment, keeping
-        /// the first of each group. Any exception is logged and swallowed, and the result is then
-        /// an empty string.
+        /// the first of each group. Any exception is logged and thrown on to the caller.
         /// </summary>
         public string GenerarAjusteNomEmpleado()
         {
@@ -158,18 +157,18 @@ namespace CymeZa.Clases.Ubl_XML
                 FechaGenAjusteNom = Convert.ToDateTime(new DateTime(this.FechaCargue.Year, this.FechaCargue.Month, this.FechaCargue.Day).ToString("yyyy-MM-dd"));
                 // The CUNE source string. Its field order is fixed: number, generation date, load
                 // time with offset, earnings total, deductions total, voucher total, employer NIT,
-                // employee code, document type 103, PIN and environment. The same fields in the
-                // same order are repeated, dash-separated, in Notas below, so both must change
-                // together. The totals are concatenated exactly as the caller formatted them, so
-                // "1500000.00" and "1500000" hash to different codes. The "K" specifier adds
-                // "+hh:mm" for a local time, "Z" for UTC and nothing for an unspecified kind,
-                // which also changes the hash.
-                _CUNE = this.Numero + this.FechaGenAjusteNom.ToString("yyyy-MM-dd") + this.FechaCargue.ToString("HH:mm:ssK") + this.DevengTotal + this.DeduccTotal + this.ComprobTotal + this.Empleador.Nit + Trabajador.CodEmpleado + "103" + this.PIN + this.Ambiente.ToString();
+                // employee document number, document type 103, PIN and environment. The same
+                // fields but the secret PIN, in the same order, are repeated, dash-separated, in
+                // Notas below, so both must change together. The totals are concatenated exactly
+                // as the caller formatted them, so "1500000.00" and "1500000" hash to different
+                // codes. The "K" specifier adds "+hh:mm" for a local time, "Z" for UTC and nothing
+                // for an unspecified kind, which also changes the hash.
+                _CUNE = this.Numero + this.FechaGenAjusteNom.ToString("yyyy-MM-dd") + this.FechaCargue.ToString("HH:mm:ssK") + this.DevengTotal + this.DeduccTotal + this.ComprobTotal + this.Empleador.Nit + Trabajador.NumeroDocumento + "103" + this.PIN + this.Ambiente.ToString();
 
                 //Generar QR
                 StringBuilder stQr = new StringBuilder();
-                // The QR text repeats the CUNE values with labels and no separators between
-                // fields.
+                // The QR text repeats the CUNE values but the PIN with labels and no separators
+                // between fields.
                 stQr.Append("NumNE: " + this.Numero);
                 stQr.Append("FecNE:" + FechaGenAjusteNom.ToString("yyyy-MM-dd"));
                 stQr.Append("HorNE:" + this.FechaCargue.ToString("HH:mm:ssK"));
@@ -177,9 +176,8 @@ namespace CymeZa.Clases.Ubl_XML
                 stQr.Append("ValDed:" + this.DeduccTotal);
                 stQr.Append("ValToINE:" + this.ComprobTotal);
                 stQr.Append("NitNE:" + this.Empleador.Nit);
-                stQr.Append("DocEmp:" + Trabajador.CodEmpleado);
+                stQr.Append("DocEmp:" + Trabajador.NumeroDocumento);
                 stQr.Append("TipoXML:103");
-                stQr.Append("Software-Pin" + this.PIN);
                 stQr.Append("TipAmb:" + this.Ambiente.ToString());
                 // Level L, the lowest error correction, gives the smallest symbol for this text.
                 Gma.QrCodeNet.Encoding.QrEncoder qrEncoder = new Gma.QrCodeNet.Encoding.QrEncoder(Gma.QrCodeNet.Encoding.ErrorCorrectionLevel.L);
@@ -293,7 +291,7 @@ namespace CymeZa.Clases.Ubl_XML
                                                "https://catalogo-vpfe.dian.gov.co/document/searchqr?documentkey=" + Funciones.Cifrado.toSHA384(_CUNE).ToLower(),
 
                     Notas = new string[] { this.Numero + "-" + FechaGenAjusteNom.ToString("yyyy-MM-dd") + "-" + this.FechaCargue.ToString("HH:mm:ssK") + "-" + this.DevengTotal+ "-" + this.DeduccTotal + "-" + this.ComprobTotal + "-" +
-                    this.Empleador.Nit + "-" + Trabajador.CodEmpleado + "-" + "103" + "-" + this.PIN + "-" + this.Ambiente.ToString() },
+                    this.Empleador.Nit + "-" + Trabajador.NumeroDocumento + "-" + "103" + "-" + this.Ambiente.ToString() },
 
                     Empleador = new CymeZa.Dian_UBL.AjustesdeNomina.NominaIndividualDeAjusteTypeReemplazarEmpleador()
                     {
@@ -622,9 +620,9 @@ namespace CymeZa.Clases.Ubl_XML
             }
             catch (Exception ex)
             {
-                // Not rethrown, so XmlFinal keeps its initial value.
                 CymeZa.Funciones.LogWeb.escribirError(ex);
                 CymeZa.Funciones.LogWeb.write();
+                throw;
             }
 
             return XmlFinal;
@@ -635,8 +633,7 @@ namespace CymeZa.Clases.Ubl_XML
         /// Saves the note under the directory, signs it, and overwrites the same file with the
         /// signed bytes. Returns the full file path. The base directory gets "FactInvoice", or
         /// "FactInvoice\NIT" when a certificate path is given, with no separator added, so
-        /// agDirectory must end with a backslash. Errors are logged and swallowed. The returned
-        /// path may then lack the file name, or point to an unsigned file.
+        /// agDirectory must end with a backslash. Errors are logged and thrown on to the caller.
         /// </summary>
         public string GenerarXML(string agDirectory = null, string pathCertifcado = null)
         {
@@ -677,13 +674,12 @@ namespace CymeZa.Clases.Ubl_XML
 
                  NameArchivo = System.IO.Path.GetFileNameWithoutExtension(directorio);
 
-                // Uses the certificate at pathCertifcado when given, otherwise agDirectory +
-                // "Library\Certificado.p12". With agDirectory null, that is a path relative to the
-                // working directory, not to the main directory used above.
+                // Uses the certificate at pathCertifcado when given, otherwise
+                // "Library\Certificado.p12" under the same base directory as the XML.
                 CalvidorFirmaDianV2.FirmaElectronica firmaElectronica = new CalvidorFirmaDianV2.FirmaElectronica()
                 {
                     RolFirmante = CalvidorFirmaDianV2.RolFirmante.Emisor,
-                    RutaCertificado = !string.IsNullOrWhiteSpace(pathCertifcado) ? pathCertifcado : agDirectory + "Library\\Certificado.p12",
+                    RutaCertificado = !string.IsNullOrWhiteSpace(pathCertifcado) ? pathCertifcado : (string.IsNullOrEmpty(agDirectory) ? ContratoComponentes.Funciones.getMainDirectory() : agDirectory) + "Library\\Certificado.p12",
                     ClaveCertificado = CertificadoClave,
                 };
 
@@ -703,6 +699,7 @@ namespace CymeZa.Clases.Ubl_XML
             {
                 CymeZa.Funciones.LogWeb.escribirError(ex);
                 CymeZa.Funciones.LogWeb.write();
+                throw;
             }
 
 
@@ -715,8 +712,8 @@ namespace CymeZa.Clases.Ubl_XML
         }
 
         /// <summary>
-        /// Generates and signs the XML, then packs it into a zip. The zip path is returned as
-        /// computed here, whatever happened in GenerarXML.
+        /// Generates and signs the XML, then packs it into a zip, and returns the zip path. A
+        /// failure in GenerarXML reaches the caller.
         /// </summary>
         public string GenerarZip(string agDirectory = null, string pathCertificado = null)
         {

@@ -144,9 +144,9 @@ namespace CymeZa.Clases.Ubl_XML
                 /*Construir CUFE*/
 
                 //NumFac + FecFac + HorFac + ValFac + 01 + ValImp1 + 04 + ValImp2 + 03 + ValImp3 + ValTot + NitOFE + NumAdq + ClTec + 1
-                String cadenaCUFE = Consecutivo.Trim() + FechaCargue.ToString("yyyy-MM-ddHH:mm:ssK") + _LineExtensionAmount + Impuestos.Where(i => i.IdImpuesto.Equals("01")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault()
-                        + Impuestos.Where(i => i.IdImpuesto.Equals("04")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault()
-                        + Impuestos.Where(i => i.IdImpuesto.Equals("03")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault()
+                String cadenaCUFE = Consecutivo.Trim() + FechaCargue.ToString("yyyy-MM-ddHH:mm:ssK") + _LineExtensionAmount + (Impuestos.Where(i => i.IdImpuesto.Equals("01")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault() ?? "010.00")
+                        + (Impuestos.Where(i => i.IdImpuesto.Equals("04")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault() ?? "040.00")
+                        + (Impuestos.Where(i => i.IdImpuesto.Equals("03")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault() ?? "030.00")
                         + _PayableAmount + Proveedor.Nit + this.Cliente.Nit
                         + (EsContingencia ? this.Resolucion.NombreSoftware : this.Resolucion.Clave) + (Simulacion ? "2" : "1");
 
@@ -154,10 +154,9 @@ namespace CymeZa.Clases.Ubl_XML
                 // as "yyyy-MM-ddHH:mm:ssK", _LineExtensionAmount, each of taxes 01, 04 and 03 as
                 // code plus value, _PayableAmount, both Nits, then the software name in
                 // contingency or the resolution Clave otherwise, and "1" or "2". A tax code
-                // missing from Impuestos adds nothing, not even its code, because FirstOrDefault
-                // gives null and concatenation treats null as empty. For example, with only IVA
-                // 190.00 present, the tax part is "01190.00". Only the first entry per code
-                // counts. The trailing "1"/"2" must stay in step with schemeID and
+                // missing from Impuestos adds its code with "0.00". For example, with only IVA
+                // 190.00 present, the tax part is "01190.00040.00030.00". Only the first entry
+                // per code counts. The trailing "1"/"2" must stay in step with schemeID and
                 // ProfileExecutionID.
                 factura.UUID = new UUIDType()
                 {
@@ -1096,13 +1095,13 @@ namespace CymeZa.Clases.Ubl_XML
 
 
 
-                // pathCertifcado must be non-null here, because ConsumirWSFirmarFactura calls
-                // Replace on it.
-                String jsonResultFirma = ConsumirWSFirmarFactura(this.CertificadoClave, path, pathCertifcado);
+                // Without pathCertifcado the certificate is "Library\Certificado.p12" under the
+                // base directory, as in the notes and payroll.
+                String jsonResultFirma = ConsumirWSFirmarFactura(this.CertificadoClave, path, pathCertifcado ?? (String.IsNullOrEmpty(agDirectory) ? ContratoComponentes.Funciones.getMainDirectory() : agDirectory) + "Library\\Certificado.p12");
                 ResFirmaFactura rff = JsonConvert.DeserializeObject<ResFirmaFactura>(jsonResultFirma);
 
                 // A null Error means the service signed the file. Otherwise the throw sends the
-                // message to the log, and XmlEnviado keeps its previous value.
+                // message to the log and the caller, and XmlEnviado keeps its previous value.
                 if (rff.Error == null)
                 {
                     this.XmlEnviado = rff.XmlEnviado;
@@ -1116,9 +1115,8 @@ namespace CymeZa.Clases.Ubl_XML
             {
                 Funciones.LogWeb.escribirError(w);
                 LogWeb.write();
+                throw;
             }
-            // The path is returned whether or not generation and signing succeeded. Failures only
-            // reach the log.
             return path;
         }
 
@@ -1137,29 +1135,8 @@ namespace CymeZa.Clases.Ubl_XML
             //Y que el contenido JSON
             request.ContentType = "application/json";
 
-            //Preparamos el Json de entrada a la petición
-            string parameters = @"{
-                            ""certificadoClave"":""{0}"",
-                            ""fileInfo"":""{1}"",
-                            ""pathCertifcado"":""{2}""                    
-                            }";
-
-
-            //Y hacemos los reemplazos necesarios.
-            //Pasamos como parámetros el cuerpo del form serializado en JSON
-            string parametros = parameters;
-
-            // Backslashes are doubled so Windows paths stay valid inside the JSON string, so C:\a
-            // becomes C:\\a. Nothing else is escaped, so the values must not contain double quotes
-            // or control characters.
-            fileInfo= fileInfo.Replace("\\", "\\\\");
-            pathCertificado = pathCertificado.Replace("\\", "\\\\");
-
-            // The placeholders are replaced in order, so a value containing "{1}" or "{2}" would
-            // be rewritten by a later Replace.
-            parametros = parametros.Replace("{0}", certificadoClave);
-            parametros = parametros.Replace("{1}", fileInfo);
-            parametros = parametros.Replace("{2}", pathCertificado);
+            //Preparamos el Json de entrada a la petición, con cada valor escapado por el serializador
+            string parametros = JsonConvert.SerializeObject(new { certificadoClave, fileInfo, pathCertifcado = pathCertificado });
 
 
             //Ejecutamos el request con los datos del formulario serializados
@@ -1270,6 +1247,7 @@ namespace CymeZa.Clases.Ubl_XML
             {
                 Funciones.LogWeb.escribirError(w);
                 LogWeb.write();
+                throw;
             }
             return path;
         }
@@ -1445,15 +1423,12 @@ namespace CymeZa.Clases.Ubl_XML
                  "000" +
                  DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) +
                  Cadena.llenarCeroIzqDer(this.Resolucion.Prefijo != null && !string.IsNullOrWhiteSpace(this.Resolucion.Prefijo) ? this.Consecutivo.Replace(this.Resolucion.Prefijo, "") : this.Consecutivo, 15) + ".zip";
-            // The existing archive is deleted first, because ZipFile.CreateFromDirectory throws
-            // when the destination file exists.
+            // The existing archive is deleted first.
             if (File.Exists(carpetaZip))
             {
                 File.Delete(carpetaZip);
             }
-            // With includeBaseDirectory set to true, entries are stored under the source folder's
-            // name.
-            System.IO.Compression.ZipFile.CreateFromDirectory(this.GenerarXML(agDirectory), carpetaZip, System.IO.Compression.CompressionLevel.Optimal, true);
+            Funciones.ZipFileClsNET.GetZIPDIAN(new List<String>() { this.GenerarXML(agDirectory, "fv" + Cadena.llenarCeroIzqDer(this.NitFacturadorE, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) + Cadena.llenarCeroIzqDer(this.Resolucion.Prefijo != null && !string.IsNullOrWhiteSpace(this.Resolucion.Prefijo) ? this.Consecutivo.Replace(this.Resolucion.Prefijo, "") : this.Consecutivo, 15) + ".xml", agDirectory + "Library\\Certificado", CertificadoClave) }, carpetaZip);
             return carpetaZip;
         }
 
@@ -1469,7 +1444,7 @@ namespace CymeZa.Clases.Ubl_XML
                 File.Delete(carpetaZip);
             }
 
-            String file = this.GenerarXML(agDirectory);
+            String file = this.GenerarXML(agDirectory, "fv" + Cadena.llenarCeroIzqDer(this.NitFacturadorE, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) + Cadena.llenarCeroIzqDer(this.Resolucion.Prefijo != null && !string.IsNullOrWhiteSpace(this.Resolucion.Prefijo) ? this.Consecutivo.Replace(this.Resolucion.Prefijo, "") : this.Consecutivo, 15) + ".xml", agDirectory + "Library\\Certificado", CertificadoClave);
             byte[] fileToCompress = File.ReadAllBytes(file);
 
             using (FileStream compressedFileStream = new FileStream(carpetaZip, FileMode.Create))

@@ -183,21 +183,20 @@ namespace CymeZa.Clases.Ubl_XML
                 sCUFE.Append("ValDed:" + DeduccTotal);
                 sCUFE.Append("ValToINE:" + ComprobTotal);
                 sCUFE.Append("NitNE:" + NominaIndividual.ProveedorXML.NIT);
-                sCUFE.Append("DocEmp:" + Trabajador.CodEmpleado);
+                sCUFE.Append("DocEmp:" + Trabajador.NumeroDocumento);
                 sCUFE.Append("TipoXML:102");
-                sCUFE.Append("Software-Pin" + PIN);
                 sCUFE.Append("TipAmb:" + Ambiente.ToString());
 
                 // The CUNE input joins, with no separators: Numero, FechaGen as yyyy-MM-dd, the
-                // HoraGen text, the three totals, the employer NIT, CodEmpleado, "102", PIN and
+                // HoraGen text, the three totals, the employer NIT, NumeroDocumento, "102", PIN and
                 // Ambiente. The totals are used as the exact strings given, so "1500000.00" and
                 // "1500000" give different hashes. Any change to a field, its order or its format
                 // changes the code.
-                _CUNE = NominaIndividual.NumeroSecuenciaXML.Numero + NominaIndividual.Periodo.FechaGen.ToString("yyyy-MM-dd") + FechaCargue.ToString("HH:mm:ssK") + DevengTotal + DeduccTotal + ComprobTotal + NominaIndividual.ProveedorXML.NIT + Trabajador.CodEmpleado + "102" + PIN + Ambiente.ToString();
+                _CUNE = NominaIndividual.NumeroSecuenciaXML.Numero + NominaIndividual.Periodo.FechaGen.ToString("yyyy-MM-dd") + FechaCargue.ToString("HH:mm:ssK") + DevengTotal + DeduccTotal + ComprobTotal + NominaIndividual.ProveedorXML.NIT + Trabajador.NumeroDocumento + "102" + PIN + Ambiente.ToString();
 
-                // Notas records the same eleven CUNE inputs, in the same order, joined by "-". The
-                // hashed string can then be rebuilt from the document.
-                NominaIndividual.Notas = new string[] { NominaIndividual.NumeroSecuenciaXML.Numero + "-" + NominaIndividual.Periodo.FechaGen.ToString("yyyy-MM-dd") + "-" + FechaCargue.ToString("HH:mm:ssK") + "-" + DevengTotal + "-" + DeduccTotal + "-" + ComprobTotal + "-" + NominaIndividual.ProveedorXML.NIT + "-" + Trabajador.CodEmpleado + "-" + "102" + "-" + PIN + "-" + Ambiente.ToString() };
+                // Notas records the CUNE inputs but the PIN, in the same order, joined by "-". The
+                // PIN stays secret, so only its hash is published.
+                NominaIndividual.Notas = new string[] { NominaIndividual.NumeroSecuenciaXML.Numero + "-" + NominaIndividual.Periodo.FechaGen.ToString("yyyy-MM-dd") + "-" + FechaCargue.ToString("HH:mm:ssK") + "-" + DevengTotal + "-" + DeduccTotal + "-" + ComprobTotal + "-" + NominaIndividual.ProveedorXML.NIT + "-" + Trabajador.NumeroDocumento + "-" + "102" + "-" + Ambiente.ToString() };
                 // GenerarCódigo QR
                 Gma.QrCodeNet.Encoding.QrEncoder qrEncoder = new Gma.QrCodeNet.Encoding.QrEncoder(Gma.QrCodeNet.Encoding.ErrorCorrectionLevel.L);
                 Gma.QrCodeNet.Encoding.QrCode qrCode;
@@ -492,14 +491,14 @@ namespace CymeZa.Clases.Ubl_XML
                 NominaIndividual.DeduccionesTotal = DeduccTotal;
                 NominaIndividual.ComprobanteTotal = ComprobTotal;
 
-                // On any exception the error is logged and "" is returned. GenerarXML then fails
-                // to parse it and logs a second error.
+                // On any exception the error is logged and thrown on to the caller.
                 xml = Funciones.XML.Serializar(NominaIndividual, "NOMINA", true).OuterXml;
             }
             catch (Exception ex)
             {
                 Funciones.LogWeb.escribirError(ex);
                 Funciones.LogWeb.write();
+                throw;
             }
             return xml;
         }
@@ -533,7 +532,7 @@ namespace CymeZa.Clases.Ubl_XML
                 CalvidorFirmaDianV2.FirmaElectronica fe = new CalvidorFirmaDianV2.FirmaElectronica
                 {
                     RolFirmante = CalvidorFirmaDianV2.RolFirmante.Emisor,
-                    RutaCertificado = !string.IsNullOrWhiteSpace(pathCertifcado) ? pathCertifcado : agDirectory + "Library\\Certificado.p12",
+                    RutaCertificado = !string.IsNullOrWhiteSpace(pathCertifcado) ? pathCertifcado : (string.IsNullOrEmpty(agDirectory) ? ContratoComponentes.Funciones.getMainDirectory() : agDirectory) + "Library\\Certificado.p12",
                     ClaveCertificado = CertificadoClave
                 };
                 FileInfo plantilla = new FileInfo(_pat);
@@ -550,9 +549,8 @@ namespace CymeZa.Clases.Ubl_XML
             {
                 Funciones.LogWeb.escribirError(ex);
                 Funciones.LogWeb.write();
+                throw;
             }
-            // On failure this is still returned. It is the folder path if the error came before
-            // the name was built, otherwise the file path, even when nothing was signed.
             return _pat;
         }
 

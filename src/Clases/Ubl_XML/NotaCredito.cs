@@ -111,15 +111,15 @@ namespace CymeZa.Clases.Ubl_XML
                 // exact text decide the hash. The pieces are the consecutive with its spaces
                 // removed, then the load time with its offset, the line total, tax 01, tax 04 and
                 // tax 03, the payable amount, both NITs, the software name and the environment
-                // flag. A missing 01 or 04 adds nothing, because FirstOrDefault gives null. A
-                // missing 03 adds the literal "030.00". For example, consecutive "NC 15"
-                // contributes "NC15" and IVA 19000.00 contributes "0119000.00". Only
-                // _PayableAmount is trimmed, so _LineExtensionAmount must arrive without padding.
+                // flag. A missing 01, 04 or 03 adds its code with "0.00", such as "030.00". For
+                // example, consecutive "NC 15" contributes "NC15" and IVA 19000.00 contributes
+                // "0119000.00". Only _PayableAmount is trimmed, so _LineExtensionAmount must arrive
+                // without padding.
                 var d = Consecutivo.Trim().Replace(" ", "") +
                       FechaCargue.ToString("yyyy-MM-ddHH:mm:ssK") +
                       _LineExtensionAmount +
-                      (Impuestos.Where(i => i.IdImpuesto.Equals("01")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault()) +
-                      (Impuestos.Where(i => i.IdImpuesto.Equals("04")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault()) +
+                      (Impuestos.Where(i => i.IdImpuesto.Equals("01")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault() ?? "010.00") +
+                      (Impuestos.Where(i => i.IdImpuesto.Equals("04")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault() ?? "040.00") +
                       ((!Impuestos.Any(i => i.IdImpuesto.Equals("03")) ? "030.00" : (Impuestos.Where(i => i.IdImpuesto.Equals("03")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault()))) +
                       _PayableAmount.Trim() +
                       Proveedor.Nit.Trim() +
@@ -702,7 +702,8 @@ namespace CymeZa.Clases.Ubl_XML
             try
             {
                 // GenerarNota returns "" on failure, which makes Parse throw, and that error is
-                // logged below. The declaration is then replaced outright with UTF-8.
+                // logged below and thrown on to the caller. The declaration is then replaced
+                // outright with UTF-8.
                 var xml = this.GenerarNota().Replace("utf-16", "utf-8").Replace("<u></u>", "").Replace("<u xmlns=\"\"></u>", "");
                 var xDoc = XDocument.Parse(xml);
                 xDoc.Declaration = new XDeclaration("1.0", "UTF-8", "no");
@@ -726,7 +727,7 @@ namespace CymeZa.Clases.Ubl_XML
                 FirmaElectronica datosFirma = new FirmaElectronica()
                 {
                     RolFirmante = RolFirmante.Emisor,
-                    RutaCertificado = (!string.IsNullOrWhiteSpace(pathCertifcado) ? pathCertifcado : agDirectory + "Library\\Certificado.p12"),
+                    RutaCertificado = (!string.IsNullOrWhiteSpace(pathCertifcado) ? pathCertifcado : rootDir + "Library\\Certificado.p12"),
                     ClaveCertificado = this.CertificadoClave,
                 };
                 FileInfo xmlFirmado = new FileInfo(dir);
@@ -740,9 +741,8 @@ namespace CymeZa.Clases.Ubl_XML
             {
                 Log.escribirError(e);
                 Log.write();
+                throw;
             }
-            // The path is returned even after a failure. Depending on where the failure happened,
-            // it may still be the folder rather than the file.
             return dir;
         }
         public void AgregarAnexoXML(string agRutaArchivoXML)

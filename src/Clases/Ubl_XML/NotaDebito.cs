@@ -91,11 +91,11 @@ namespace CymeZa.Clases.Ubl_XML
                 // The CUDE input joins its parts with no separators, and the order matters:
                 // consecutive, load time, line amount, the "01", "04" and "03" tax entries (each
                 // as code followed by value), payable amount, both NITs, software name and
-                // environment flag. Only the first entry of each code is used. A missing "01" or
-                // "04" adds nothing, while a missing "03" adds the literal "030.00". For example,
+                // environment flag. Only the first entry of each code is used. A missing "01",
+                // "04" or "03" adds its code with "0.00", such as "030.00". For example,
                 // an "03" entry with value "15.00" adds "0315.00". Any change to these values or
                 // their formats changes the hash.
-                var TextoSHA384 = Consecutivo.Trim() + (FechaCargue.ToString("yyyy-MM-ddHH:mm:ssK")) + _LineExtensionAmount + (Impuestos.Where(i => i.IdImpuesto.Equals("01")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault()) + (Impuestos.Where(i => i.IdImpuesto.Equals("04")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault()) + (!Impuestos.Any(i => i.IdImpuesto.Equals("03")) ? "030.00" : Impuestos.Where(i => i.IdImpuesto.Equals("03")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault()) + _PayableAmount + Proveedor.Nit + Cliente.Nit + Resolucion.NombreSoftware + (Simulacion ? "2" : "1");
+                var TextoSHA384 = Consecutivo.Trim() + (FechaCargue.ToString("yyyy-MM-ddHH:mm:ssK")) + _LineExtensionAmount + (Impuestos.Where(i => i.IdImpuesto.Equals("01")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault() ?? "010.00") + (Impuestos.Where(i => i.IdImpuesto.Equals("04")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault() ?? "040.00") + (!Impuestos.Any(i => i.IdImpuesto.Equals("03")) ? "030.00" : Impuestos.Where(i => i.IdImpuesto.Equals("03")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault()) + _PayableAmount + Proveedor.Nit + Cliente.Nit + Resolucion.NombreSoftware + (Simulacion ? "2" : "1");
                 // The schemeID uses the same environment flag as the hash input: "2" for
                 // simulation, "1" for production. The digest is stored in lower case.
                 ndV21.UUID = new UUIDType { schemeName = "CUDE-SHA384", schemeID = Simulacion ? "2" : "1", Value = Cifrado.toSHA384(TextoSHA384).ToLower() };
@@ -502,12 +502,11 @@ namespace CymeZa.Clases.Ubl_XML
                 CalvidorFirmaDianV1.FirmaElectronica c = new CalvidorFirmaDianV1.FirmaElectronica
                 {
                     RolFirmante = CalvidorFirmaDianV1.RolFirmante.No_Aplica,
-                    RutaCertificado = agDirectory + "Library\\Certificado.p12",
+                    RutaCertificado = (string.IsNullOrEmpty(agDirectory) ? ContratoComponentes.Funciones.getMainDirectory() : agDirectory) + "Library\\Certificado.p12",
                     ClaveCertificado = CertificadoClave
                 };
-                // The certificate path is agDirectory plus "Library\Certificado.p12". A null
-                // agDirectory concatenates as empty, giving a relative path. The signed bytes
-                // overwrite the saved file, and XmlEnviado holds them in base64.
+                // The certificate path is the same base directory plus "Library\Certificado.p12".
+                // The signed bytes overwrite the saved file, and XmlEnviado holds them in base64.
                 FileInfo xmlDoc = new FileInfo(rta);
                 var resultado = c.FirmarNotaDebito(xmlDoc, DateTime.Now);
                 XmlEnviado = Convert.ToBase64String(resultado);
@@ -517,9 +516,8 @@ namespace CymeZa.Clases.Ubl_XML
             {
                 Log.escribirError(e);
                 Log.write();
+                throw;
             }
-            // This path is returned even after a failure. If the failure happens before the file
-            // name is built, only the directory is returned.
             return rta;
         }
 
@@ -532,8 +530,7 @@ namespace CymeZa.Clases.Ubl_XML
         public String GenerarZip(string agDirectory = null)
         {
             List<String> files = new List<string>();
-            // The main XML goes first in the zip list. Its returned path is added even if
-            // generation failed.
+            // The main XML goes first in the zip list. A failed generation throws before the zip.
             files.Add(GenerarXML(agDirectory));
             files.AddRange(this.OtrosDocumentos);
             // The zip goes directly under agDirectory (empty when null), not in the FactInvoice

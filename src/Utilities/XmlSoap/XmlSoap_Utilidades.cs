@@ -61,9 +61,9 @@ namespace CymeZa.Utilities.XmlSoap
                      Metodo.AppendChild(Etiqueta);
                 }
 
-                // The unsigned envelope goes to the signer as Base64, which also keeps quotes and
-                // backslashes out of the hand-built JSON body. On any exception the message text
-                // is returned instead of XML, so both come back as plain strings.
+                // The unsigned envelope goes to the signer as Base64 inside a serialized JSON
+                // body. On any exception the message text is returned instead of XML, so both come
+                // back as plain strings.
                 string resultado = FirmarXmlSoap(MetodoFirma, urlDIAN, Convert.ToBase64String(Encoding.UTF8.GetBytes(xmlDocument.InnerXml)), pathCertificado, claveCertificada, urlXamp);
 
 
@@ -129,13 +129,7 @@ namespace CymeZa.Utilities.XmlSoap
                 {
                     wc.Encoding = Encoding.UTF8;
                     // Aqui se pasan los parametros necesarios para que la URL SOAP construya el XML firmado
-                    var parametros = "{" +
-                        "\"metodo\": \"" + Metodo + "\"," +
-                        "\"claveCp12\": \"" + claveCertificada + "\"," +
-                        "\"contenidoXML\": \"" + data + "\"," +
-                        "\"urldian\":\"" + urlDIAN + "\"," +
-                        "\"pathCertificateIn\":\"" + pathCertificado.Replace("\\", "/") + ".p12\"" +
-                        "}";
+                    var parametros = JsonConvert.SerializeObject(new { metodo = Metodo, claveCp12 = claveCertificada, contenidoXML = data, urldian = urlDIAN, pathCertificateIn = pathCertificado.Replace("\\", "/") + ".p12" });
                     // Hacemos la consulta POST a la URL SOAP que genera el XML firmado
                     string json = wc.UploadString(new Uri(urlXamp + "/firma.php"), "POST", parametros);
 
