@@ -32,7 +32,7 @@ namespace CymeZa.Utilities
             {
                 // Serialized text with every ';amp;' collapsed to ';'. GetXml returns the same
                 // text without this replacement.
-                return _xmlDocument.InnerXml.ToString().Replace(";amp;", ";");
+                return _xmlDocument.InnerXml.Replace(";amp;", ";");
             }
         }
 
@@ -282,7 +282,7 @@ namespace CymeZa.Utilities
                 // replacement as Xml_Base. The save indents the output and drops repeated
                 // namespace declarations, so the signed text can differ from InnerXml in
                 // whitespace.
-                XDocument xDocument = XDocument.Parse(XmlFirmar == null ? _xmlDocument.InnerXml.ToString().Replace(";amp;", ";") : XmlFirmar);
+                XDocument xDocument = XDocument.Parse(XmlFirmar == null ? _xmlDocument.InnerXml.Replace(";amp;", ";") : XmlFirmar);
                 xDocument.Save(pathXml, SaveOptions.OmitDuplicateNamespaces);
 
                 var FileToSign = new FileInfo(pathXml);
@@ -324,7 +324,7 @@ namespace CymeZa.Utilities
 
                 // Unlike the events signer, the built document is used without the ';amp;'
                 // replacement.
-                XDocument xDocument = XDocument.Parse(XmlFirmar == null ? _xmlDocument.InnerXml.ToString() : XmlFirmar);
+                XDocument xDocument = XDocument.Parse(XmlFirmar == null ? _xmlDocument.InnerXml : XmlFirmar);
                 xDocument.Save(pathXml, SaveOptions.OmitDuplicateNamespaces);
 
                 var FileToSign = new FileInfo(pathXml);
@@ -364,7 +364,7 @@ namespace CymeZa.Utilities
 
                 // The built document is used without the ';amp;' replacement, as in the payroll
                 // signer.
-                XDocument xDocument = XDocument.Parse(XmlFirmar == null ? _xmlDocument.InnerXml.ToString() : XmlFirmar);
+                XDocument xDocument = XDocument.Parse(XmlFirmar == null ? _xmlDocument.InnerXml : XmlFirmar);
                 xDocument.Save(pathXml, SaveOptions.OmitDuplicateNamespaces);
 
                 var FileToSign = new FileInfo(pathXml);
@@ -402,7 +402,7 @@ namespace CymeZa.Utilities
                 if (nodeListBody.Count < 1)
                     return null;
 
-                if (nodeListBody[position].InnerXml.ToString().Trim().Length < 1)
+                if (nodeListBody[position].InnerXml.Trim().Length < 1)
                     return null;
 
                 return nodeListBody[position].InnerXml;

@@ -54,8 +54,8 @@ namespace CymeZa.Clases.Cliente
                 CloseTimeout = new TimeSpan(0, 60, 0),
                 SendTimeout = new TimeSpan(0, 60, 0),
                 ReceiveTimeout = new TimeSpan(0, 60, 0),
-                MaxBufferPoolSize = 2147483647,
-                MaxReceivedMessageSize = 2147483647,
+                MaxBufferPoolSize = int.MaxValue,
+                MaxReceivedMessageSize = int.MaxValue,
                 ReaderQuotas = System.Xml.XmlDictionaryReaderQuotas.Max,
                 TransferMode = System.ServiceModel.TransferMode.Streamed,
                 AllowCookies = true
@@ -95,12 +95,12 @@ namespace CymeZa.Clases.Cliente
         private System.ServiceModel.Channels.CustomBinding getCustomBinding()
         {
 
-            System.ServiceModel.Channels.TransportBindingElement component = new System.ServiceModel.Channels.HttpsTransportBindingElement();
-            ((System.ServiceModel.Channels.HttpsTransportBindingElement)(component)).AuthenticationScheme = System.Net.AuthenticationSchemes.Anonymous;
-            ((System.ServiceModel.Channels.HttpsTransportBindingElement)(component)).KeepAliveEnabled = false;
-            ((System.ServiceModel.Channels.HttpsTransportBindingElement)(component)).RequestInitializationTimeout = new TimeSpan(0, 60, 0);
-            ((System.ServiceModel.Channels.HttpsTransportBindingElement)(component)).MaxReceivedMessageSize = 2147483647;
-            ((System.ServiceModel.Channels.HttpsTransportBindingElement)(component)).TransferMode = System.ServiceModel.TransferMode.Streamed;
+            System.ServiceModel.Channels.HttpsTransportBindingElement component = new System.ServiceModel.Channels.HttpsTransportBindingElement();
+            component.AuthenticationScheme = System.Net.AuthenticationSchemes.Anonymous;
+            component.KeepAliveEnabled = false;
+            component.RequestInitializationTimeout = new TimeSpan(0, 60, 0);
+            component.MaxReceivedMessageSize = int.MaxValue;
+            component.TransferMode = System.ServiceModel.TransferMode.Streamed;
             System.ServiceModel.Channels.MtomMessageEncodingBindingElement messageEncoding = new System.ServiceModel.Channels.MtomMessageEncodingBindingElement
             {
                 MessageVersion = System.ServiceModel.Channels.MessageVersion.CreateVersion(System.ServiceModel.EnvelopeVersion.Soap12, System.ServiceModel.Channels.AddressingVersion.None),

@@ -546,7 +546,7 @@ namespace CymeZa.Clases.Ubl_XML
                                     schemeAgencyName="CO, DIAN (Dirección de Impuestos y Aduanas Nacionales)",
                                     schemeID=this.Cliente.DVNit, //DV cuando es nit.
                                     schemeName= DianStandares.getTipoIDFiscal(this.Cliente.TipDoc), //Tipo de documento de plataforma FA
-                                    Value=this.Cliente.Nit.ToString()
+                                    Value=this.Cliente.Nit
                                 }
                             }
                         },
@@ -631,7 +631,7 @@ namespace CymeZa.Clases.Ubl_XML
                                     schemeAgencyName="CO, DIAN (Dirección de Impuestos y Aduanas Nacionales)",
                                     schemeID=this.Cliente.DVNit,
                                     schemeName= this.Cliente.Nit.Equals("222222222222")?"13" : DianStandares.getTipoIDFiscal(this.Cliente.TipDoc),
-                                    Value=this.Cliente.Nit.ToString()
+                                    Value=this.Cliente.Nit
                                 },
                                 TaxLevelCode= new TaxLevelCodeType()
                                 {
@@ -710,7 +710,7 @@ namespace CymeZa.Clases.Ubl_XML
                                     schemeAgencyName="CO, DIAN (Dirección de Impuestos y Aduanas Nacionales)",
                                     schemeID=this.Cliente.DVNit,
                                     schemeName= DianStandares.getTipoIDFiscal(this.Cliente.TipDoc),
-                                    Value=this.Cliente.Nit.ToString()
+                                    Value=this.Cliente.Nit
                                 }
                             }
                         },

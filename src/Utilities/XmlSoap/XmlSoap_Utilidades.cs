@@ -69,7 +69,7 @@ namespace CymeZa.Utilities.XmlSoap
 
                 return resultado;
             }
-            catch (Exception ex) { return ex.Message.ToString(); }
+            catch (Exception ex) { return ex.Message; }
         }
 
          /// <summary>
@@ -112,7 +112,7 @@ namespace CymeZa.Utilities.XmlSoap
 
                 return resultado;
             }
-            catch (Exception ex) { return ex.Message.ToString(); }
+            catch (Exception ex) { return ex.Message; }
         }
 
         public string FirmarXmlSoap(string Metodo, string urlDIAN, string data, string pathCertificado, string claveCertificada, string urlXamp)
@@ -150,7 +150,7 @@ namespace CymeZa.Utilities.XmlSoap
             }
             catch (Exception ex)
             {
-                return ex.Message.ToString();
+                return ex.Message;
             }
         }
 
@@ -256,7 +256,7 @@ namespace CymeZa.Utilities.XmlSoap
             {
                 respuestaDian.IsValid = false;
                 respuestaDian.Codigo = "-1";
-                respuestaDian.Comentario = ((object)resDianSoap) == null ? "NO hay respuesta de la DIAN intente nuevamente, o contacte con el administrador!!!" : resDianSoap;
+                respuestaDian.Comentario = resDianSoap == null ? "NO hay respuesta de la DIAN intente nuevamente, o contacte con el administrador!!!" : resDianSoap;
             }
 
             return respuestaDian;
@@ -310,13 +310,13 @@ namespace CymeZa.Utilities.XmlSoap
 
                     // A comment longer than 3000 characters is cut to its first 2999, e.g. 3500
                     // characters become 2999.
-                    if ((object)respuestaDian.Comentario != null && respuestaDian.Comentario.Length > 3000) respuestaDian.Comentario = respuestaDian.Comentario.Substring(0, 2999);
+                    if (respuestaDian.Comentario != null && respuestaDian.Comentario.Length > 3000) respuestaDian.Comentario = respuestaDian.Comentario.Substring(0, 2999);
                 }
                 else
                 {
                     respuestaDian.IsValid = false;
                     respuestaDian.Codigo = "-1";
-                    respuestaDian.Comentario =  ((object)respuestaDian.NodoRespuesta) == null ? "NO hay respuesta de la DIAN intente nuevamente, o contacte con el administrador!!!" : respuestaDian.NodoRespuesta;
+                    respuestaDian.Comentario =  respuestaDian.NodoRespuesta == null ? "NO hay respuesta de la DIAN intente nuevamente, o contacte con el administrador!!!" : respuestaDian.NodoRespuesta;
                 }
 
                 return respuestaDian;
@@ -327,7 +327,7 @@ namespace CymeZa.Utilities.XmlSoap
                 // on the accepted path, so the fixed message is normally used.
                 respuestaDian.IsValid = false;
                 respuestaDian.Codigo = "-1";
-                respuestaDian.Comentario = ((object)respuestaDian.NodoRespuesta) == null ? "Revisar log, no hay respuesta de la DIAN" : respuestaDian.NodoRespuesta;
+                respuestaDian.Comentario = respuestaDian.NodoRespuesta == null ? "Revisar log, no hay respuesta de la DIAN" : respuestaDian.NodoRespuesta;
                 return respuestaDian;
             }
         }
