@@ -319,7 +319,7 @@ namespace CymeZa.EventosDIAN
             {
                 // The zip step right below reads the XML from NameFileXml + ".xml", so signing
                 // must leave the document at that path.
-                string XmlFirmado = Xml.FirmarXml_FcolombiaEventos(data.PathP12, data.ClaveCertificada, NameFileXml + ".xml");
+                Xml.FirmarXml_FcolombiaEventos(data.PathP12, data.ClaveCertificada, NameFileXml + ".xml");
                 filesTemp.Add(NameFileXml + ".xml");
 
                 //Generar zip
@@ -356,8 +356,7 @@ namespace CymeZa.EventosDIAN
                 // The XML and the zip are deleted only after the response has been read. The base
                 // 64 content is already held in memory at this point.
                 GC.Collect();
-                Generales_Utilidades generales = new Generales_Utilidades();
-                generales.RemoverFiles(filesTemp);
+                GeneralUtil.RemoverFiles(filesTemp);
                 return rp.Comentario;
             }
             else
@@ -372,11 +371,10 @@ namespace CymeZa.EventosDIAN
                 byte[] bytesXml = File.ReadAllBytes(NameFileXml + ".xml");
                 string base64Xml = Convert.ToBase64String(bytesXml);
                 GC.Collect();
-                Generales_Utilidades generales = new Generales_Utilidades();
                 filesTemp.Add(NameFileXml + ".xml");
                 // Only the XML file exists on this path, and it is removed after its bytes have
                 // been encoded.
-                generales.RemoverFiles(filesTemp);
+                GeneralUtil.RemoverFiles(filesTemp);
                 return base64Xml;
             }
             #endregion
@@ -558,7 +556,7 @@ namespace CymeZa.EventosDIAN
             
             #region FirmaFcolombia2017
 
-            string XmlFirmado = Xml.FirmarXml_FcolombiaEventos(data.PathP12, data.ClaveCertificada, NameFileXml + ".xml");
+            Xml.FirmarXml_FcolombiaEventos(data.PathP12, data.ClaveCertificada, NameFileXml + ".xml");
 
 
             // Only the signed XML goes into the zip. The zip is added to the list afterwards so
@@ -575,8 +573,7 @@ namespace CymeZa.EventosDIAN
             filesTemp.Add(zipFile);
             // The files can be deleted before sending because the zip has already been read into
             // base64.
-            Generales_Utilidades generales = new Generales_Utilidades();
-            generales.RemoverFiles(filesTemp);
+            GeneralUtil.RemoverFiles(filesTemp);
             List<SetTagsSoap> setTags = new List<SetTagsSoap>();
             setTags.Add(new SetTagsSoap()
             {
@@ -594,10 +591,9 @@ namespace CymeZa.EventosDIAN
 
             //Enviar soap
 
-            Respuesta rp = xmlSoap.ValidarResDianEventos(xmlSoap.SendDian(XmlPeticionSoap));
             // The whole Respuesta is returned here, whereas EventosDian returns only its
             // Comentario.
-            return rp;
+            return xmlSoap.ValidarResDianEventos(xmlSoap.SendDian(XmlPeticionSoap));
             #endregion
            
             #endregion
@@ -661,13 +657,9 @@ namespace CymeZa.EventosDIAN
                  urlDIAN,pathCertificado,claveCertificada, urlXamp);
 
             //Enviar soap
-            string XmlRespuesta = xmlSoap.SendDian(XmlPeticionSoap);
-
-           
-
             // The raw SOAP response is returned without passing through ValidarResDianEventos, as
             // in the other query methods below.
-            return XmlRespuesta;
+            return xmlSoap.SendDian(XmlPeticionSoap);
         }
 
 
@@ -793,8 +785,7 @@ namespace CymeZa.EventosDIAN
              
 
             //Enviar soap
-            string XmlRespuesta = xmlSoap.SendDian(XmlPeticionSoap);
-            return XmlRespuesta;
+            return xmlSoap.SendDian(XmlPeticionSoap);
         }
 
         /// <summary>
@@ -841,11 +832,7 @@ namespace CymeZa.EventosDIAN
 
 
             //Enviar soap
-            string XmlRespuesta = xmlSoap.SendDian(XmlPeticionSoap);
-
-
-
-            return XmlRespuesta;
+            return xmlSoap.SendDian(XmlPeticionSoap);
         }
 
 
@@ -876,9 +863,7 @@ namespace CymeZa.EventosDIAN
                  urlDIAN, pathCertificado, claveCertificada, urlXamp);
 
             //Enviar soap
-            string XmlRespuesta = xmlSoap.SendDian(XmlPeticionSoap);
-            
-            return XmlRespuesta;
+            return xmlSoap.SendDian(XmlPeticionSoap);
         }
 
         #endregion

@@ -53,7 +53,7 @@ namespace CymeZa.Utilities
 
                 return pathZip + NameZip + ".zip";
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return null;
 
@@ -85,7 +85,7 @@ namespace CymeZa.Utilities
                     File.Delete(ArchivoDelete);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 
             }
@@ -135,7 +135,7 @@ namespace CymeZa.Utilities
                     return liDigitoCalculado.ToString();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 
             }

@@ -49,9 +49,7 @@ namespace CymeZa.Utilities
             var declaracion = _xmlDocument.CreateXmlDeclaration(version, enconding, standalone);
             // The new document has no root yet, so DocumentElement is null and InsertBefore simply
             // appends the declaration. The body added by CreateBodyXml then follows it.
-            var raizRoot = _xmlDocument.DocumentElement;
-
-            _xmlDocument.InsertBefore(declaracion, raizRoot);            
+            _xmlDocument.InsertBefore(declaracion, _xmlDocument.DocumentElement);
 
         }
 
@@ -108,9 +106,7 @@ namespace CymeZa.Utilities
             // returned. A missing attribute or a position beyond the bodies throws
             // NullReferenceException.
             XmlNodeList nodeListBody = _xmlDocument.GetElementsByTagName(_nameBody);
-            string valuenamespaceURI = nodeListBody[position].Attributes[namespaceURI].Value;
-
-            return valuenamespaceURI;
+            return nodeListBody[position].Attributes[namespaceURI].Value;
         }
 
         /// <summary>
@@ -123,9 +119,7 @@ namespace CymeZa.Utilities
             // Matches the qualified name, prefix included, anywhere in the document, in document
             // order. Returns null when Position is beyond the matches.
             XmlNodeList nodeListBody = _xmlDocument.GetElementsByTagName(nameElement);
-            XmlNode nodeModifica = nodeListBody[Position];
-
-            return nodeModifica;
+            return nodeListBody[Position];
         }
 
         /// <summary>
@@ -292,12 +286,10 @@ namespace CymeZa.Utilities
                 byte[] signedEvent = firmaFcolombia.FirmarEvento(FileToSign, DateTime.Now, 2);
                 File.WriteAllBytes(pathXml, signedEvent);
 
-                var b64signedEvent = Convert.ToBase64String(signedEvent);
-
-                return b64signedEvent;
+                return Convert.ToBase64String(signedEvent);
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return null;
             }
@@ -333,11 +325,9 @@ namespace CymeZa.Utilities
                 byte[] signedEvent = firmaFcolombia.FirmarAjusteNominaIndividual(FileToSign, DateTime.Now, 1);
                 File.WriteAllBytes(pathXml, signedEvent);
 
-                var b64signedEvent = Convert.ToBase64String(signedEvent);
-
-                return b64signedEvent;
+                return Convert.ToBase64String(signedEvent);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return null;
             }
@@ -373,12 +363,10 @@ namespace CymeZa.Utilities
                 byte[] signedEvent = firmaFcolombia.FirmarFactura(FileToSign, DateTime.Now, 2);
                 File.WriteAllBytes(pathXml, signedEvent);
 
-                var b64signedEvent = Convert.ToBase64String(signedEvent);
-
-                return b64signedEvent;
+                return Convert.ToBase64String(signedEvent);
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return null;
             }
@@ -407,9 +395,8 @@ namespace CymeZa.Utilities
 
                 return nodeListBody[position].InnerXml;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                var d = e.Message;
                 return "";
             }
         }
@@ -439,9 +426,8 @@ namespace CymeZa.Utilities
 
                 return null;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                var d = e.Message;
                 return "";
             }
         }
@@ -477,9 +463,8 @@ namespace CymeZa.Utilities
                 return doc2.InnerXml;
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                var d = e.Message;
                 return "";
 
             }

@@ -142,8 +142,7 @@ namespace CymeZa.Clases.SOAP_XML
 
         protected string getNonce()
         {
-            string nonce = Guid.NewGuid().ToString();
-            return nonce;
+            return Guid.NewGuid().ToString();
         }
 
         /// <summary>
@@ -422,7 +421,6 @@ namespace CymeZa.Clases.SOAP_XML
                                     "http://wcf.dian.colombia/IWcfDianCustomerServices/GetStatusZip",
                                     "https://vpfe-hab.dian.gov.co/WcfDianCustomerServices.svc");
 
-                                xmlRootElement = new XDocument();
                                 xmlRootElement = XDocument.Parse(soapCliente.NodoRespuesta);
 
                                 // Convert.ToBoolean accepts "true" or "false" in any case. Other
@@ -523,8 +521,6 @@ namespace CymeZa.Clases.SOAP_XML
                                             ResultOfVerification=new ResultOfVerificationType() { ValidatorID=new ValidatorIDType() { Value= "Unidad Especial Dirección de Impuestos y Aduanas Nacionales" }, ValidationResultCode=new ValidationResultCodeType() { Value=xmlRespuesta.Descendants().Where(r => r.Name.LocalName.ToLower() == "responsecode").FirstOrDefault().Value }, ValidationDate=new ValidationDateType() { Value= Convert.ToDateTime(FechaEnvio.ToString("yyyy-MM-dd")) }, ValidationTime=new ValidationTimeType() { Value= xmlRespuesta.Descendants().Where(r => r.Name.LocalName.ToLower() == "issuetime").LastOrDefault().Value } }
                                     }} }
                                 };
-                                AttachedDocumentType responsedian = new AttachedDocumentType();
-                                responsedian = adoc;
                                 // The serializer would escape markup, so each raw XML is spliced
                                 // in afterwards by text replacement. AQUICDATARESPONSE becomes a
                                 // CDATA section with the decoded service response.
@@ -533,7 +529,7 @@ namespace CymeZa.Clases.SOAP_XML
                                 // wherever they occur in the serialized text, not only in the
                                 // intended spots. Neither embedded XML may contain "]]>", which
                                 // would end its CDATA section early.
-                                soapResponse.NodoRespuesta = Funciones.XML.SerializarAttach(responsedian).OuterXml;
+                                soapResponse.NodoRespuesta = Funciones.XML.SerializarAttach(adoc).OuterXml;
                                 soapResponse.NodoRespuesta = soapResponse.NodoRespuesta.Replace("utf-16", "utf-8").Replace("AQUICDATARESPONSE",
                                     "<![CDATA[" + ResponseDIAN + "]]>").Replace("AQUICDATAXMLENVIADO", "<![CDATA[" + Encoding.UTF8.GetString( Convert.FromBase64String (XmlEnviado))+ "]]>");
 
@@ -627,7 +623,6 @@ namespace CymeZa.Clases.SOAP_XML
                                     "http://wcf.dian.colombia/IWcfDianCustomerServices/GetStatusZip",
                                     "https://vpfe-hab.dian.gov.co/WcfDianCustomerServices.svc");
 
-                                xmlRootElement = new XDocument();
                                 xmlRootElement = XDocument.Parse(soapCliente.NodoRespuesta);
 
                                 soapResponse.IsValid = Convert.ToBoolean(xmlRootElement.Descendants().Where(r => r.Name.LocalName.ToLower() == "isvalid").FirstOrDefault().Value);
@@ -729,9 +724,7 @@ namespace CymeZa.Clases.SOAP_XML
                                             ResultOfVerification=new ResultOfVerificationType() { ValidatorID=new ValidatorIDType() { Value= "Unidad Especial Dirección de Impuestos y Aduanas Nacionales" }, ValidationResultCode=new ValidationResultCodeType() { Value=xmlRespuesta.Descendants().Where(r => r.Name.LocalName.ToLower() == "responsecode").FirstOrDefault().Value }, ValidationDate=new ValidationDateType() { Value= Convert.ToDateTime(FechaEnvio.ToString("yyyy-MM-dd")) }, ValidationTime=new ValidationTimeType() { Value= xmlRespuesta.Descendants().Where(r => r.Name.LocalName.ToLower() == "issuetime").LastOrDefault().Value } }
                                     }} }
                                 };
-                                AttachedDocumentType responsedian = new AttachedDocumentType();
-                                responsedian = adoc;
-                                soapResponse.NodoRespuesta = Funciones.XML.SerializarAttach(responsedian).OuterXml;
+                                soapResponse.NodoRespuesta = Funciones.XML.SerializarAttach(adoc).OuterXml;
                                 // This is the same splice as the invoice path: the two markers
                                 // become CDATA sections holding the response XML and the decoded
                                 // XmlEnviado, and "utf-16" is rewritten to "utf-8" throughout.
@@ -761,7 +754,7 @@ namespace CymeZa.Clases.SOAP_XML
                                 {
                                     string Mensaje = string.Join("//-//", xmlRootElement.Descendants().Where(r => r.Name.LocalName.ToLower() == "errormessage").Select(r => r.Value));
                                     string CUNE = xmlRootElement.Descendants().Where(r => r.Name.LocalName.ToLower() == "xmldocumentkey").FirstOrDefault().Value;
-                                    soapResponse.Comentario = string.Join("//-//", xmlRootElement.Descendants().Where(r => r.Name.LocalName.ToLower() == "errormessage").Select(r => r.Value)) + " CUNE: " + xmlRootElement.Descendants().Where(r => r.Name.LocalName.ToLower() == "xmldocumentkey").FirstOrDefault().Value;
+                                    soapResponse.Comentario = Mensaje + " CUNE: " + CUNE;
                                 }
                                 else if (soapResponse.Codigo.Equals("ex"))
                                 {

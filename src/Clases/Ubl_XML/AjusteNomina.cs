@@ -181,7 +181,7 @@ namespace CymeZa.Clases.Ubl_XML
                 stQr.Append("TipAmb:" + this.Ambiente.ToString());
                 // Level L, the lowest error correction, gives the smallest symbol for this text.
                 Gma.QrCodeNet.Encoding.QrEncoder qrEncoder = new Gma.QrCodeNet.Encoding.QrEncoder(Gma.QrCodeNet.Encoding.ErrorCorrectionLevel.L);
-                Gma.QrCodeNet.Encoding.QrCode qrCode = new Gma.QrCodeNet.Encoding.QrCode();
+                Gma.QrCodeNet.Encoding.QrCode qrCode;
                 qrEncoder.TryEncode(stQr.ToString(), out qrCode);
                 // Each module is drawn 5 pixels wide with a two-module quiet zone. A 21x21
                 // version-1 symbol therefore renders at (21 + 2*2) * 5 = 125 pixels per side.
@@ -205,8 +205,7 @@ namespace CymeZa.Clases.Ubl_XML
                 // Luz" gives PrimerNombre "Ana" and OtrosNombres "Maria Luz". A third name word is
                 // appended only when the split length is exactly 3. A worker surname without a
                 // space gives SegundoApellido "", while the employer's gives null.
-                string[] NomEmple = Trabajador.Nombres.Split();
-                int longitud = NomEmple.Length;
+                int longitud = Trabajador.Nombres.Split().Length;
 
                 // Everything the note carries sits under Reemplazar. The predecessor number, CUNE
                 // and generation date identify the already reported document being replaced.
@@ -370,8 +369,8 @@ namespace CymeZa.Clases.Ubl_XML
                         HRNDFs = ListHRNDF.Count > 0 ? ListHRNDF.ToArray() : null,
                         Vacaciones = LstVacacionesComunes.Count == 0 && LstVacacionesCompensadas.Count == 0 ? null : new CymeZa.Dian_UBL.AjustesdeNomina.NominaIndividualDeAjusteTypeReemplazarDevengadosVacaciones
                         {
-                            VacacionesComunes = LstVacacionesComunes.Count > 0 ? LstVacacionesComunes.GroupBy(p => new { p.Cantidad, p.FechaInicio, p.FechaFin, p.Pago }).Select(g => g.First()).ToList().ToArray() : null,
-                            VacacionesCompensadas = LstVacacionesCompensadas.Count > 0 ? LstVacacionesCompensadas.GroupBy(p => new { p.Cantidad, p.Pago }).Select(g => g.First()).ToList().ToArray() : null
+                            VacacionesComunes = LstVacacionesComunes.Count > 0 ? LstVacacionesComunes.GroupBy(p => new { p.Cantidad, p.FechaInicio, p.FechaFin, p.Pago }).Select(g => g.First()).ToArray() : null,
+                            VacacionesCompensadas = LstVacacionesCompensadas.Count > 0 ? LstVacacionesCompensadas.GroupBy(p => new { p.Cantidad, p.Pago }).Select(g => g.First()).ToArray() : null
                         },
                         Primas = PriCantidad == null && PriPago == null ? null : new CymeZa.Dian_UBL.AjustesdeNomina.NominaIndividualDeAjusteTypeReemplazarDevengadosPrimas
                         {

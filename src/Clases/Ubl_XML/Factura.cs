@@ -139,7 +139,6 @@ namespace CymeZa.Clases.Ubl_XML
             {
                 List<UBLExtensionType> UBLExtension = new List<UBLExtensionType>();
                 var factura = new InvoiceType();
-                var enContingencia = false;
 
                 /*Construir CUFE*/
 
@@ -998,7 +997,7 @@ namespace CymeZa.Clases.Ubl_XML
                 /*Generacion de QR*/
 
                 QrEncoder qrEncoder = new QrEncoder(ErrorCorrectionLevel.L);
-                QrCode qrCode = new QrCode();
+                QrCode qrCode;
 
                 var cadenaQR = new StringBuilder();
 
@@ -1237,8 +1236,7 @@ namespace CymeZa.Clases.Ubl_XML
 
 
 
-                string xmlFactura = Convert.ToBase64String(bytesFirmados);
-                this.XmlEnviado = xmlFactura;
+                this.XmlEnviado = Convert.ToBase64String(bytesFirmados);
                 // The signed bytes overwrite the unsigned file at the same path. XmlEnviado holds
                 // those same bytes in base64.
                 System.IO.File.WriteAllBytes(@path, bytesFirmados);
@@ -1259,7 +1257,7 @@ namespace CymeZa.Clases.Ubl_XML
             //url del servicio
             //Creamos la petición
             //Preparamos el Json de entrada a la petición
-            string parameters = @"{
+            string parametros = @"{
                             ""idDocumento"":""{0}"",
                             ""agEsFac"":{1},
                             ""path"":""{2}""                    
@@ -1283,8 +1281,6 @@ namespace CymeZa.Clases.Ubl_XML
 
             //Y hacemos los reemplazos necesarios.
             //Pasamos como parámetros el cuerpo del form serializado en JSON
-            string parametros = parameters;
-
             path = path.Replace("\\", "\\\\");
             parametros = parametros.Replace("{0}", idDocumento);
             // agEsFac is inserted without quotes, so it must already be a JSON literal such as
@@ -1325,7 +1321,7 @@ namespace CymeZa.Clases.Ubl_XML
             String pdf = null;
             error = null;
             //Preparamos el Json de entrada a la petición
-            string parameters = @"{
+            string parametros = @"{
                             ""agEsFac"":{0},
                             ""path"":""{1}"",                    
                             ""codidenfiscli"":""{2}"",                    
@@ -1335,8 +1331,6 @@ namespace CymeZa.Clases.Ubl_XML
                             ""idtercero"":""{6}"",                    
                             ""numdoc"":""{7}""
                             }";
-
-            string parametros = parameters;
 
             path = path.Replace("\\", "\\\\");
             // Mapping: the client document goes to idcliente with its type in codidenfiscli, and

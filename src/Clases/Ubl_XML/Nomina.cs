@@ -331,8 +331,8 @@ namespace CymeZa.Clases.Ubl_XML
                     HRNDFs = ListHRNDF.Count > 0 ? ListHRNDF.ToArray() : null,
                     Vacaciones = (LstVacacionesComunes.Count != 0 || LstVacacionesCompensadas.Count != 0) ? new NominaIndividualTypeDevengadosVacaciones
                     {
-                        VacacionesComunes = LstVacacionesComunes.Count > 0 ? LstVacacionesComunes.GroupBy(p => new { p.Cantidad, p.FechaInicio, p.FechaFin, p.Pago }).Select(g => g.First()).ToList().ToArray() : null,
-                        VacacionesCompensadas = LstVacacionesCompensadas.Count > 0 ? LstVacacionesCompensadas.GroupBy(p => new { p.Cantidad, p.Pago }).Select(g => g.First()).ToList().ToArray() : null
+                        VacacionesComunes = LstVacacionesComunes.Count > 0 ? LstVacacionesComunes.GroupBy(p => new { p.Cantidad, p.FechaInicio, p.FechaFin, p.Pago }).Select(g => g.First()).ToArray() : null,
+                        VacacionesCompensadas = LstVacacionesCompensadas.Count > 0 ? LstVacacionesCompensadas.GroupBy(p => new { p.Cantidad, p.Pago }).Select(g => g.First()).ToArray() : null
                     } : null,
                     Primas = (PriCantidad != null || PriPago != null) ? new NominaIndividualTypeDevengadosPrimas
                     {
@@ -523,7 +523,7 @@ namespace CymeZa.Clases.Ubl_XML
                 // The file name is "nom", the padded NIT, "000", the last two digits of the
                 // current year and the padded Consecutivo with IdCia removed. For 2024 the year
                 // part is "24". The year comes from the clock, not from FechaCargue.
-                nombreXml = string.Concat("nom" + Funciones.Cadena.llenarCeroIzqDer(Empleador.Nit, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) + Funciones.Cadena.llenarCeroIzqDer((IdCia != null && !string.IsNullOrWhiteSpace(IdCia)) ? Consecutivo.Replace(IdCia, "") : Consecutivo, 15) + ".xml");
+                nombreXml = "nom" + Funciones.Cadena.llenarCeroIzqDer(Empleador.Nit, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) + Funciones.Cadena.llenarCeroIzqDer((IdCia != null && !string.IsNullOrWhiteSpace(IdCia)) ? Consecutivo.Replace(IdCia, "") : Consecutivo, 15) + ".xml";
                 _pat = _pat + "\\" + nombreXml;
                 GC.Collect();
                 GC.WaitForPendingFinalizers();

@@ -654,7 +654,7 @@ namespace CymeZa.Clases.Ubl_XML
 
                 UUID = notaC.UUID.Value;
                 QrEncoder qrEncoder = new QrEncoder(ErrorCorrectionLevel.L);
-                QrCode qrCode = new QrCode();
+                QrCode qrCode;
                 // The QR text labels are fixed. ValFac is the line total before taxes, not the
                 // payable amount, and the text ends with the full hash.
                 StringBuilder sb = new StringBuilder();
@@ -730,10 +730,9 @@ namespace CymeZa.Clases.Ubl_XML
                     RutaCertificado = (!string.IsNullOrWhiteSpace(pathCertifcado) ? pathCertifcado : rootDir + "Library\\Certificado.p12"),
                     ClaveCertificado = this.CertificadoClave,
                 };
-                FileInfo xmlFirmado = new FileInfo(dir);
                 // Signing reads the file saved just above, so the save must come first. The signed
                 // bytes then replace that file and are kept as base64 in XmlEnviado.
-                byte[] archivo = datosFirma.FirmarNotaCredito(xmlFirmado, DateTime.Now);
+                byte[] archivo = datosFirma.FirmarNotaCredito(new FileInfo(dir), DateTime.Now);
                 this.XmlEnviado = Convert.ToBase64String(archivo);
                 System.IO.File.WriteAllBytes(dir, archivo);
             }

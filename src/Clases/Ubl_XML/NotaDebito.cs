@@ -507,8 +507,7 @@ namespace CymeZa.Clases.Ubl_XML
                 };
                 // The certificate path is the same base directory plus "Library\Certificado.p12".
                 // The signed bytes overwrite the saved file, and XmlEnviado holds them in base64.
-                FileInfo xmlDoc = new FileInfo(rta);
-                var resultado = c.FirmarNotaDebito(xmlDoc, DateTime.Now);
+                var resultado = c.FirmarNotaDebito(new FileInfo(rta), DateTime.Now);
                 XmlEnviado = Convert.ToBase64String(resultado);
                 File.WriteAllBytes(rta, resultado);
             }

@@ -64,10 +64,7 @@ namespace CymeZa.Utilities.XmlSoap
                 // The unsigned envelope goes to the signer as Base64 inside a serialized JSON
                 // body. On any exception the message text is returned instead of XML, so both come
                 // back as plain strings.
-                string resultado = FirmarXmlSoap(MetodoFirma, urlDIAN, Convert.ToBase64String(Encoding.UTF8.GetBytes(xmlDocument.InnerXml)), pathCertificado, claveCertificada, urlXamp);
-
-
-                return resultado;
+                return FirmarXmlSoap(MetodoFirma, urlDIAN, Convert.ToBase64String(Encoding.UTF8.GetBytes(xmlDocument.InnerXml)), pathCertificado, claveCertificada, urlXamp);
             }
             catch (Exception ex) { return ex.Message; }
         }
@@ -106,11 +103,7 @@ namespace CymeZa.Utilities.XmlSoap
                     Metodo.AppendChild(Etiqueta);
                 }
 
-                string resultado = xmlDocument.InnerXml;
-
-
-
-                return resultado;
+                return xmlDocument.InnerXml;
             }
             catch (Exception ex) { return ex.Message; }
         }
@@ -141,11 +134,9 @@ namespace CymeZa.Utilities.XmlSoap
                 }
 
                 // Se decodifica la cadena de BASE64 a UTF8
-                string xmlConvertido = Encoding.UTF8.GetString(
+                return Encoding.UTF8.GetString(
                         Convert.FromBase64String(nodoFirmado)
                     );
-
-                return xmlConvertido;
 
             }
             catch (Exception ex)
@@ -159,8 +150,7 @@ namespace CymeZa.Utilities.XmlSoap
         /// </summary>
         public string GetXmlSoap(string MetodoDian = "", List<SetTagsSoap> Tags = null, string MetodoFirma = "", string urlDIAN = "", string pathCertificado = "", string claveCertificada = "", string urlXamp = "")
         {
-            string soapRequest = CrearXMLSoap(MetodoDian, Tags, MetodoFirma, urlDIAN, pathCertificado, claveCertificada, urlXamp);
-            return soapRequest;
+            return CrearXMLSoap(MetodoDian, Tags, MetodoFirma, urlDIAN, pathCertificado, claveCertificada, urlXamp);
         }
 
         public string SendDian(string xmlPeticion)
@@ -190,9 +180,8 @@ namespace CymeZa.Utilities.XmlSoap
                 return respuestaSoap;
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string mensaje = ex.Message;
                 // Any transport error returns null, not a message.
                 return null;
             }
@@ -200,15 +189,13 @@ namespace CymeZa.Utilities.XmlSoap
 
         public Respuesta ValidarResDianEventos(string Resdian)
         {
-            string resDianSoap = Resdian;
-
             // A null reply (no answer) gives Codigo "-1". XDocument.Parse throws on malformed input
             // and this method has no catch, so such replies reach the caller as exceptions.
             Respuesta respuestaDian = new Respuesta();
 
             ///Lectura de Respuesta Dian
 
-            var xmlEncabezado = resDianSoap == null ? null : XDocument.Parse(resDianSoap);
+            var xmlEncabezado = Resdian == null ? null : XDocument.Parse(Resdian);
             
             if (xmlEncabezado != null)
             {
@@ -218,11 +205,10 @@ namespace CymeZa.Utilities.XmlSoap
                 respuestaDian.IsValid = Convert.ToBoolean(xmlEncabezado.Descendants().Where(r => r.Name.LocalName.ToLower() == "isvalid").FirstOrDefault().Value);
                 respuestaDian.Codigo = xmlEncabezado.Descendants().Where(r => r.Name.LocalName.ToLower() == "statuscode").FirstOrDefault().Value;
                 respuestaDian.NodoPeticion = null;
-                respuestaDian.NodoRespuesta = resDianSoap;
+                respuestaDian.NodoRespuesta = Resdian;
 
                 if (respuestaDian.IsValid)
                 {
-                    string statusCode = xmlEncabezado.Descendants().Where(r => r.Name.LocalName.ToLower() == "statuscode").FirstOrDefault().Value;
                     string cufe = xmlEncabezado.Descendants().Where(r => r.Name.LocalName.ToLower() == "xmldocumentkey").FirstOrDefault().Value;
                     string statusDescription = xmlEncabezado.Descendants().Where(r => r.Name.LocalName.ToLower() == "statusdescription").FirstOrDefault().Value;
 
@@ -237,7 +223,7 @@ namespace CymeZa.Utilities.XmlSoap
                    // ErrorMessage joined with "//-//", followed by the document key.
                    if(respuestaDian.Codigo.Equals("89"))
                     {
-                        string statusDescription = string.Join("//-//", xmlEncabezado.Descendants().Where(r => r.Name.LocalName.ToLower() == "statusdescription").FirstOrDefault().Value);
+                        string statusDescription = xmlEncabezado.Descendants().Where(r => r.Name.LocalName.ToLower() == "statusdescription").FirstOrDefault().Value;
                         string cude = xmlEncabezado.Descendants().Where(r => r.Name.LocalName.ToLower() == "xmldocumentkey").FirstOrDefault().Value;
                         respuestaDian.Comentario = statusDescription;
                         respuestaDian.CUFE = cude;
@@ -256,7 +242,7 @@ namespace CymeZa.Utilities.XmlSoap
             {
                 respuestaDian.IsValid = false;
                 respuestaDian.Codigo = "-1";
-                respuestaDian.Comentario = resDianSoap == null ? "NO hay respuesta de la DIAN intente nuevamente, o contacte con el administrador!!!" : resDianSoap;
+                respuestaDian.Comentario = Resdian == null ? "NO hay respuesta de la DIAN intente nuevamente, o contacte con el administrador!!!" : Resdian;
             }
 
             return respuestaDian;
@@ -268,15 +254,12 @@ namespace CymeZa.Utilities.XmlSoap
         public Respuesta ValidarResDianFactura(string ResDian)
         {
 
-
-            string resDianSoap = ResDian;
-
             Respuesta respuestaDian = new Respuesta();
 
             ///Lectura de Respuesta Dian
             
             try {
-                var xmlEncabezado = XDocument.Parse(resDianSoap);
+                var xmlEncabezado = XDocument.Parse(ResDian);
 
                 if (xmlEncabezado != null)
                 {
@@ -344,10 +327,7 @@ namespace CymeZa.Utilities.XmlSoap
             {
                 Respuesta respuestaDian = new Respuesta();
 
-                string resDianSoap = ResDian;
-
-
-                var xmlEncabezado = XDocument.Parse(resDianSoap);
+                var xmlEncabezado = XDocument.Parse(ResDian);
 
 
                 // The reply carries the authority's response document Base64-encoded in
@@ -363,8 +343,7 @@ namespace CymeZa.Utilities.XmlSoap
                 // FirmarAttachedDocument removes a node by position inside this area, so the
                 // structure must stay as built.
                 doc.LoadXml("<u></u>");
-                var main_node = doc.DocumentElement;
-                ubl.Add(new UBLExtensionType() { ExtensionContent = main_node });
+                ubl.Add(new UBLExtensionType() { ExtensionContent = doc.DocumentElement });
 
 
 
