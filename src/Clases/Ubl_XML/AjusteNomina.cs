@@ -500,23 +500,23 @@ namespace CymeZa.Clases.Ubl_XML
                         Libranzas = Libranza.Count > 0 ? Libranza.ToArray() : null,
                         Anticipos = AnticipoDed.Count > 0 ? AnticipoDed.ToArray() : null,
                         OtrasDeducciones = OtraDeduccion.Count > 0 ? OtraDeduccion.ToArray() : null,
-                        PensionVoluntaria = PensVoluntaria == null && PensVoluntaria == null ? null : PensVoluntaria,
+                        PensionVoluntaria = PensVoluntaria == null ? null : PensVoluntaria,
                         PensionVoluntariaSpecified = true,
-                        RetencionFuente = ReteFuente == null && ReteFuente == null ? null : ReteFuente,
+                        RetencionFuente = ReteFuente == null ? null : ReteFuente,
                         RetencionFuenteSpecified = true,
-                        AFC = CuentasAFC == null && CuentasAFC == null ? null : CuentasAFC,
+                        AFC = CuentasAFC == null ? null : CuentasAFC,
                         AFCSpecified = true,
-                        Cooperativa = Cooperativas == null && Cooperativas == null ? null : Cooperativas,
+                        Cooperativa = Cooperativas == null ? null : Cooperativas,
                         CooperativaSpecified = true,
-                        EmbargoFiscal = EmbargFiscal == null && EmbargFiscal == null ? null : EmbargFiscal,
+                        EmbargoFiscal = EmbargFiscal == null ? null : EmbargFiscal,
                         EmbargoFiscalSpecified = true,
-                        PlanComplementarios = PlanComplement == null && PlanComplement == null ? null : PlanComplement,
+                        PlanComplementarios = PlanComplement == null ? null : PlanComplement,
                         PlanComplementariosSpecified = true,
-                        Educacion = Educa == null && Educa == null ? null : Educa,
+                        Educacion = Educa == null ? null : Educa,
                         EducacionSpecified = true,
-                        Reintegro = ReintegroDeduc == null && ReintegroDeduc == null ? null : ReintegroDeduc,
+                        Reintegro = ReintegroDeduc == null ? null : ReintegroDeduc,
                         ReintegroSpecified = true,
-                        Deuda = Deudas == null && Deudas == null ? null : Deudas,
+                        Deuda = Deudas == null ? null : Deudas,
                         DeudaSpecified = true
                     },
                     DevengadosTotal = this.DevengTotal,
@@ -726,14 +726,7 @@ namespace CymeZa.Clases.Ubl_XML
             string fileZip = (agDirectory ?? "") + "z" + Funciones.Cadena.llenarCeroIzqDer(Empleador.Nit, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) +
                             Funciones.Cadena.llenarCeroIzqDer(Consecutivo, 15) + ".zip";
 
-            if (string.IsNullOrWhiteSpace(pathCertificado))
-            {
-                Funciones.ZipFileClsNET.GetZIPDIAN(complePath, fileZip);
-            }
-            else
-
-                Funciones.ZipFileClsNET.GetZIPDIAN(complePath, fileZip);
-
+            Funciones.ZipFileClsNET.GetZIPDIAN(complePath, fileZip);
             return fileZip;
         }
 

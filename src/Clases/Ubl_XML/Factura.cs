@@ -1180,14 +1180,7 @@ namespace CymeZa.Clases.Ubl_XML
             }
 
 
-            if (String.IsNullOrWhiteSpace(pathCertificado))
-            {
-                Funciones.ZipFileClsNET.GetZIPDIAN(archivosAIncluir, pathZip);
-            }
-            else
-            {
-                Funciones.ZipFileClsNET.GetZIPDIAN(archivosAIncluir, pathZip);
-            }
+            Funciones.ZipFileClsNET.GetZIPDIAN(archivosAIncluir, pathZip);
             return pathZip;
         }
 
@@ -1399,14 +1392,7 @@ namespace CymeZa.Clases.Ubl_XML
             }
 
 
-            if (String.IsNullOrWhiteSpace(pathCertificado))
-            {
-                Funciones.ZipFileClsNET.GetZIPDIAN(archivosAIncluir, pathZip);
-            }
-            else
-            {
-                Funciones.ZipFileClsNET.GetZIPDIAN(archivosAIncluir, pathZip);
-            }
+            Funciones.ZipFileClsNET.GetZIPDIAN(archivosAIncluir, pathZip);
             return pathZip;
         }
 

@@ -461,23 +461,23 @@ namespace CymeZa.Clases.Ubl_XML
                     Libranzas = Libranza.Count > 0 ? Libranza.ToArray() : null,
                     Anticipos = AnticipoDed.Count > 0 ? AnticipoDed.ToArray() : null,
                     OtrasDeducciones = OtraDeduccion.Count > 0 ? OtraDeduccion.ToArray() : null,
-                    PensionVoluntaria = PensVoluntaria != null && PensVoluntaria != null ? PensVoluntaria : null,
+                    PensionVoluntaria = PensVoluntaria != null ? PensVoluntaria : null,
                     PensionVoluntariaSpecified = true,
-                    RetencionFuente = ReteFuente != null && ReteFuente != null ? ReteFuente : null,
+                    RetencionFuente = ReteFuente != null ? ReteFuente : null,
                     RetencionFuenteSpecified = true,
-                    AFC = CuentasAFC != null && CuentasAFC != null ? CuentasAFC : null,
+                    AFC = CuentasAFC != null ? CuentasAFC : null,
                     AFCSpecified = true,
-                    Cooperativa = Cooperativas != null && Cooperativas != null ? Cooperativas : null,
+                    Cooperativa = Cooperativas != null ? Cooperativas : null,
                     CooperativaSpecified = true,
-                    EmbargoFiscal = EmbargFiscal != null && EmbargFiscal != null ? EmbargFiscal : null,
+                    EmbargoFiscal = EmbargFiscal != null ? EmbargFiscal : null,
                     EmbargoFiscalSpecified = true,
-                    PlanComplementarios = PlanComplement != null && PlanComplement != null ? PlanComplement : null,
+                    PlanComplementarios = PlanComplement != null ? PlanComplement : null,
                     PlanComplementariosSpecified = true,
-                    Educacion = Educa != null && Educa != null ? Educa : null,
+                    Educacion = Educa != null ? Educa : null,
                     EducacionSpecified = true,
-                    Reintegro = ReintegroDeduc != null && ReintegroDeduc != null ? ReintegroDeduc : null,
+                    Reintegro = ReintegroDeduc != null ? ReintegroDeduc : null,
                     ReintegroSpecified = true,
-                    Deuda = Deudas != null && Deudas != null ? Deudas : null,
+                    Deuda = Deudas != null ? Deudas : null,
                     DeudaSpecified = true
                 };
 
@@ -570,12 +570,7 @@ namespace CymeZa.Clases.Ubl_XML
             // The zip name uses Consecutivo without removing IdCia. When IdCia is set, its numeric
             // part can therefore differ from the XML file name.
             string xmlZip = (agDirectory ?? "") + "z" + Funciones.Cadena.llenarCeroIzqDer(Empleador.Nit, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) + Funciones.Cadena.llenarCeroIzqDer(Consecutivo, 15) + ".zip";
-            if (string.IsNullOrWhiteSpace(pathCertificado))
-            {
-                Funciones.ZipFileClsNET.GetZIPDIAN(xml, xmlZip);
-            }
-            else
-                Funciones.ZipFileClsNET.GetZIPDIAN(xml, xmlZip);
+            Funciones.ZipFileClsNET.GetZIPDIAN(xml, xmlZip);
             return xmlZip;
         }
 
