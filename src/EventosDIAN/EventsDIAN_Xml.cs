@@ -50,26 +50,26 @@ namespace CymeZa.EventosDIAN
             // "N". For example, "SETP" + "990000001" with issuer "900123456" gives
             // "SETP990000001N900123456N". "&amp;" is removed before the single "&" so an escaped
             // ampersand leaves no "amp;" behind.
-            string respuesta = (data.PrefijoDocumento + data.ConsecutivoFactura + "N" + data.Facturador.NumeroDocumento + "N").Replace("&amp;", "");
+            string sufijoEvento = (data.PrefijoDocumento + data.ConsecutivoFactura + "N" + data.Facturador.NumeroDocumento + "N").Replace("&amp;", "");
             // Only codes 030 to 033 are mapped. Any other code leaves tipoEvento and nombreEvento
             // empty, so the ID and the security code hash use an empty event ID, and no
             // DocumentResponse branch below matches.
             switch (data.Evento)
             {
                 case "030":
-                    tipoEvento = "ACR" + respuesta.Replace("&", "");
+                    tipoEvento = "ACR" + sufijoEvento.Replace("&", "");
                     nombreEvento = "Acuse de recibo de Factura Electrónica de Venta";
                     break;
                 case "031":
-                    tipoEvento = "RFE" + respuesta.Replace("&", "");
+                    tipoEvento = "RFE" + sufijoEvento.Replace("&", "");
                     nombreEvento = "Reclamo de la Factura Electrónica de Venta";
                     break;
                 case "032":
-                    tipoEvento = "RBS" + respuesta.Replace("&", "");
+                    tipoEvento = "RBS" + sufijoEvento.Replace("&", "");
                     nombreEvento = "Recibo del bien y/o prestación del servicio";
                     break;
                 case "033":
-                    tipoEvento = "ACE" + respuesta.Replace("&", "");
+                    tipoEvento = "ACE" + sufijoEvento.Replace("&", "");
                     nombreEvento = "Aceptación expresa";
                     break;
             }

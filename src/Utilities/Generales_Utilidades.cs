@@ -28,7 +28,7 @@ namespace CymeZa.Utilities
             // joined by plain concatenation, so it needs its trailing separator.
             try
             {
-                byte[] archivoEscriar = null;
+                byte[] archivoEscribir = null;
                 using (var archivonuevo = new MemoryStream())
                 {
                     // leaveOpen is true so the memory stream outlives the archive. The central
@@ -47,9 +47,9 @@ namespace CymeZa.Utilities
                                 archivooriginal.CopyTo(entradazip);
                         }
                     }
-                    archivoEscriar = archivonuevo.ToArray();
+                    archivoEscribir = archivonuevo.ToArray();
                 }
-                File.WriteAllBytes(pathZip + NameZip + ".zip", archivoEscriar);
+                File.WriteAllBytes(pathZip + NameZip + ".zip", archivoEscribir);
 
                 return pathZip + NameZip + ".zip";
             }
@@ -75,9 +75,9 @@ namespace CymeZa.Utilities
                 // File.Delete.
                 if (ArchivosEliminar != null)
                 {
-                    foreach (var ArchivoElimiar in ArchivosEliminar)
+                    foreach (var ArchivoEliminar in ArchivosEliminar)
                     {
-                        File.Delete(ArchivoElimiar);
+                        File.Delete(ArchivoEliminar);
                     }
                 }
                 else
@@ -99,8 +99,8 @@ namespace CymeZa.Utilities
         /// </summary>
         public string CalcDigVerifica(string Nit)
         {
-            string cadenaNit;
-            int li_numero, i, li_residuo = 0;
+            string digito;
+            int li_numero, suma, li_residuo = 0;
             int[] vpri = new int[15];
             try
             {
@@ -119,16 +119,16 @@ namespace CymeZa.Utilities
                 vpri[12] = 59;
                 vpri[13] = 67;
                 vpri[14] = 71;
-                i = 0;
+                suma = 0;
                 li_residuo = 0;
 
                 for (li_numero = 0; li_numero < Nit.Length; li_numero++)
                 {
-                    cadenaNit = Nit[Nit.Length - 1 - li_numero].ToString();
-                    i = i + (Convert.ToInt32(cadenaNit) * vpri[li_numero]);
+                    digito = Nit[Nit.Length - 1 - li_numero].ToString();
+                    suma = suma + (Convert.ToInt32(digito) * vpri[li_numero]);
                 }
 
-                li_residuo = i % 11;
+                li_residuo = suma % 11;
                 if (li_residuo > 1)
                 {
                     int liDigitoCalculado = 11 - li_residuo;

@@ -88,11 +88,11 @@ namespace CymeZa.Utilities
         {
             // Appending an attribute whose name already exists replaces the old one. A position
             // past the matches yields a null node and a NullReferenceException.
-            var atributes = GetElementTagName(nameElement, position);
+            var element = GetElementTagName(nameElement, position);
             var atributeXml = _xmlDocument.CreateAttribute(prefix, localName, namespaceURI);
 
             atributeXml.Value = value;
-            atributes.Attributes.Append(atributeXml);
+            element.Attributes.Append(atributeXml);
         }
 
         /// <summary>
@@ -322,10 +322,10 @@ namespace CymeZa.Utilities
                 var FileToSign = new FileInfo(pathXml);
 
                 // The signed bytes replace the saved file. Any failure returns null.
-                byte[] signedEvent = firmaFcolombia.FirmarAjusteNominaIndividual(FileToSign, DateTime.Now, 1);
-                File.WriteAllBytes(pathXml, signedEvent);
+                byte[] signedDocument = firmaFcolombia.FirmarAjusteNominaIndividual(FileToSign, DateTime.Now, 1);
+                File.WriteAllBytes(pathXml, signedDocument);
 
-                return Convert.ToBase64String(signedEvent);
+                return Convert.ToBase64String(signedDocument);
             }
             catch (Exception)
             {
@@ -360,10 +360,10 @@ namespace CymeZa.Utilities
                 var FileToSign = new FileInfo(pathXml);
 
                 // Same save, sign and overwrite flow as the other signers, through FirmarFactura.
-                byte[] signedEvent = firmaFcolombia.FirmarFactura(FileToSign, DateTime.Now, 2);
-                File.WriteAllBytes(pathXml, signedEvent);
+                byte[] signedDocument = firmaFcolombia.FirmarFactura(FileToSign, DateTime.Now, 2);
+                File.WriteAllBytes(pathXml, signedDocument);
 
-                return Convert.ToBase64String(signedEvent);
+                return Convert.ToBase64String(signedDocument);
 
             }
             catch (Exception)
@@ -384,9 +384,9 @@ namespace CymeZa.Utilities
             // matches. Otherwise the match's inner markup is returned, not only its text.
             try
             {
-                XmlDocument doc2 = new XmlDocument();
-                doc2.LoadXml(xmlConsulta); 
-                XmlNodeList nodeListBody = doc2.GetElementsByTagName(nameXmlNode.Trim());
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(xmlConsulta); 
+                XmlNodeList nodeListBody = doc.GetElementsByTagName(nameXmlNode.Trim());
                 if (nodeListBody.Count < 1)
                     return null;
 
@@ -412,16 +412,16 @@ namespace CymeZa.Utilities
             // text or a position beyond the matches.
             try
             {
-                XmlDocument doc2 = new XmlDocument();
-                doc2.LoadXml(xmlConsulta);             
-                XmlNodeList nodeListBody = doc2.GetElementsByTagName(nameXmlNode.Trim());
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(xmlConsulta);             
+                XmlNodeList nodeListBody = doc.GetElementsByTagName(nameXmlNode.Trim());
                 if (nodeListBody.Count < 1)
                     return null;
 
-                XmlAttribute nodeAtrirbute = nodeListBody[position].Attributes[nameAttribute];
-                if (nodeAtrirbute != null)
+                XmlAttribute nodeAttribute = nodeListBody[position].Attributes[nameAttribute];
+                if (nodeAttribute != null)
                 {
-                    return nodeAtrirbute.Value;
+                    return nodeAttribute.Value;
                 }
 
                 return null;
@@ -447,20 +447,20 @@ namespace CymeZa.Utilities
             try
             {
                 
-                XmlDocument doc2 = new XmlDocument();
-                doc2.LoadXml(xmlConsulta);
-                XmlNodeList nodeListBody = doc2.GetElementsByTagName(nameXmlNodeConsulta);
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(xmlConsulta);
+                XmlNodeList nodeListBody = doc.GetElementsByTagName(nameXmlNodeConsulta);
 
                 XmlNode nodeConsulta = nodeListBody[positionConsulta];
                 
                 foreach (var setAtribute in setAtributes)
                 {
-                    var atributeXml = doc2.CreateAttribute(setAtribute.prefix, setAtribute.localName, setAtribute.namespaceURI);
+                    var atributeXml = doc.CreateAttribute(setAtribute.prefix, setAtribute.localName, setAtribute.namespaceURI);
                     atributeXml.Value = setAtribute.value;
                     nodeConsulta.Attributes.Append(atributeXml );
                 }
 
-                return doc2.InnerXml;
+                return doc.InnerXml;
 
             }
             catch (Exception)

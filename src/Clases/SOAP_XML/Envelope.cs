@@ -154,7 +154,7 @@ namespace CymeZa.Clases.SOAP_XML
 
             // The nonce is the base64 of the GUID text's UTF-8 bytes, not a hash. A 36-character
             // GUID gives 36 bytes and 48 base64 characters with no padding.
-            string NonceSha1x = Convert.ToBase64String(Encoding.UTF8.GetBytes(nonceText));
+            string nonceBase64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(nonceText));
             string dateTime;
             // The time is converted to UTC first because the trailing Z is written as a literal
             // character that marks UTC.
@@ -168,7 +168,7 @@ namespace CymeZa.Clases.SOAP_XML
             header.Append("<wsse:UsernameToken>");
             header.Append("<wsse:Username>" + IdSoftware + "</wsse:Username>");
             header.Append("<wsse:Password>" + ClaveSoftware + "</wsse:Password>");
-            header.Append("<wsse:Nonce EncodingType=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-soap-message-security-1.0#Base64Binary\">" + NonceSha1x + "</wsse:Nonce>");
+            header.Append("<wsse:Nonce EncodingType=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-soap-message-security-1.0#Base64Binary\">" + nonceBase64 + "</wsse:Nonce>");
             header.Append("<wsu:Created>" + dateTime + "</wsu:Created>");
             header.Append("</wsse:UsernameToken>");
             header.Append("</wsse:Security>");
@@ -190,9 +190,9 @@ namespace CymeZa.Clases.SOAP_XML
             DateTime header_expires = header_create.AddMinutes(5);
             StringBuilder header = new StringBuilder();
             X509Certificate2 cert = new X509Certificate2(soapCliente.getRutaCert()+"\\Library\\Certificado.p12", ClaveSoftware);
-            // tmstmp ties the signature Reference URI "#id-" + tmstmp to the wsa:To element's
-            // wsu:Id "id-" + tmstmp. Both must use the same value.
-            string tmstmp = Guid.NewGuid().ToString();
+            // to_id ties the signature Reference URI "#id-" + to_id to the wsa:To element's
+            // wsu:Id "id-" + to_id. Both must use the same value.
+            string to_id = Guid.NewGuid().ToString();
             // cert_id ties the BinarySecurityToken wsu:Id "X509-" + cert_id to the KeyInfo
             // Reference URI "#X509-" + cert_id.
             string cert_id = Guid.NewGuid().ToString();
@@ -202,7 +202,7 @@ namespace CymeZa.Clases.SOAP_XML
             header.Append("<wsu:Created>" + header_create.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "</wsu:Created>");
             header.Append("<wsu:Expires>" + header_expires.ToString("yyyy-MM-ddTHH:mm:ss.fffZ") + "</wsu:Expires>");
             header.Append("</wsu:Timestamp>");
-            header.Append("<wsse:BinarySecurityToken EncodingType=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-soap-message-security-1.0#Base64Binary\" ValueType=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-x509-token-profile-1.0#X509v3\" wsu:Id=\"X509-" + @cert_id + "\">" + Convert.ToBase64String(cert.RawData) + "</wsse:BinarySecurityToken>");
+            header.Append("<wsse:BinarySecurityToken EncodingType=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-soap-message-security-1.0#Base64Binary\" ValueType=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-x509-token-profile-1.0#X509v3\" wsu:Id=\"X509-" + cert_id + "\">" + Convert.ToBase64String(cert.RawData) + "</wsse:BinarySecurityToken>");
             header.Append("<ds:Signature Id=\"" + "SIG-" + Guid.NewGuid().ToString() + "\" xmlns:ds=\"http://www.w3.org/2000/09/xmldsig#\">" +
                         @"
                         <ds:SignedInfo>
@@ -210,7 +210,7 @@ namespace CymeZa.Clases.SOAP_XML
                                 <ec:InclusiveNamespaces PrefixList=""wsa soap wcf"" xmlns:ec=""http://www.w3.org/2001/10/xml-exc-c14n#""/>
                                 </ds:CanonicalizationMethod>
                                     <ds:SignatureMethod Algorithm=""http://www.w3.org/2001/04/xmldsig-more#rsa-sha256""/>
-                                        <ds:Reference URI=""" + "#id-" + tmstmp + @""">
+                                        <ds:Reference URI=""" + "#id-" + to_id + @""">
                                             < ds:Transforms>
                                                 <ds:Transform Algorithm=""http://www.w3.org/2001/10/xml-exc-c14n#"">
                                                     <ec:InclusiveNamespaces PrefixList=""soap wcf"" xmlns:ec=""http://www.w3.org/2001/10/xml-exc-c14n#""/>
@@ -227,7 +227,7 @@ namespace CymeZa.Clases.SOAP_XML
             biyuOwUdcCev+cLd+3zkKBJJXBya68nJd+L2XQ==</ds:SignatureValue>
                                 <ds:KeyInfo Id=""" + "KI-" + Guid.NewGuid().ToString() + @""">
                                     < wsse:SecurityTokenReference wsu:Id=""" + "STR-" + Guid.NewGuid().ToString() + @"""> 
-                                        < wsse:Reference URI=""" + "#X509-" + @cert_id + @""" ValueType=""http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-x509-token-profile-1.0#X509v3""/>
+                                        < wsse:Reference URI=""" + "#X509-" + cert_id + @""" ValueType=""http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-x509-token-profile-1.0#X509v3""/>
                                     </wsse:SecurityTokenReference>
                                 </ds:KeyInfo>
                         </ds:Signature>");
@@ -236,7 +236,7 @@ namespace CymeZa.Clases.SOAP_XML
             // The action is always SendBillSync and the destination is always the habilitation
             // address, whichever body goes with this header.
             header.Append("<wsa:Action>http://wcf.dian.colombia/IWcfDianCustomerServices/SendBillSync</wsa:Action>");
-            header.Append("<wsa:To wsu:Id=\"" + "id-" + tmstmp + "\" xmlns:wsu=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\">https://vpfe-hab.dian.gov.co/WcfDianCustomerServices.svc</wsa:To>");
+            header.Append("<wsa:To wsu:Id=\"" + "id-" + to_id + "\" xmlns:wsu=\"http://docs.oasis-open.org/wss/2004/01/oasis-200401-wss-wssecurity-utility-1.0.xsd\">https://vpfe-hab.dian.gov.co/WcfDianCustomerServices.svc</wsa:To>");
             header.Append("</soap:Header>");
 
             return header;

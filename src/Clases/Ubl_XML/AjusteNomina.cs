@@ -189,10 +189,10 @@ namespace CymeZa.Clases.Ubl_XML
                     new Gma.QrCodeNet.Encoding.Windows.Render.DrawingBrushRenderer(
                         new Gma.QrCodeNet.Encoding.Windows.Render.FixedModuleSize(5,
                         Gma.QrCodeNet.Encoding.Windows.Render.QuietZoneModules.Two));
-                var str = new System.IO.MemoryStream();
-                render.WriteToStream(qrCode.Matrix, Gma.QrCodeNet.Encoding.Windows.Render.ImageFormatEnum.JPEG, str);
+                var graphStream = new System.IO.MemoryStream();
+                render.WriteToStream(qrCode.Matrix, Gma.QrCodeNet.Encoding.Windows.Render.ImageFormatEnum.JPEG, graphStream);
                 // A base64 JPEG, returned by getQRImg.
-                ImgQR = Convert.ToBase64String(str.ToArray());
+                ImgQR = Convert.ToBase64String(graphStream.ToArray());
 
                 // Note type "1" means replacement: Reemplazar is built and Eliminar stays null.
                 // Both checks below read this value, so it must be set before them.
@@ -682,10 +682,9 @@ namespace CymeZa.Clases.Ubl_XML
                     ClaveCertificado = CertificadoClave,
                 };
 
-                System.IO.FileInfo myXlmFile = new System.IO.FileInfo(directorio);
                 // Signs the saved file with the current time as signing time and returns the
                 // signed document bytes.
-                byte[] signature = firmaElectronica.FirmarAjusteNominaIndividual(myXlmFile, DateTime.Now, 2);
+                byte[] signature = firmaElectronica.FirmarAjusteNominaIndividual(new System.IO.FileInfo(directorio), DateTime.Now, 2);
 
                  // Holds the same signed bytes that are written back to disk, as base64.
                  XmlEnviado = Convert.ToBase64String(signature);
@@ -716,9 +715,9 @@ namespace CymeZa.Clases.Ubl_XML
         /// </summary>
         public string GenerarZip(string agDirectory = null, string pathCertificado = null)
         {
-            List<string> complePath = new List<string>();
+            List<string> archivosAIncluir = new List<string>();
 
-            complePath.Add(GenerarXML(agDirectory, pathCertificado));
+            archivosAIncluir.Add(GenerarXML(agDirectory, pathCertificado));
 
             // The zip name mirrors the XML name with a "z" prefix. Unlike the XML name,
             // Consecutivo keeps any IdCia text. A null agDirectory gives a path relative to the
@@ -726,7 +725,7 @@ namespace CymeZa.Clases.Ubl_XML
             string fileZip = (agDirectory ?? "") + "z" + Funciones.Cadena.llenarCeroIzqDer(Empleador.Nit, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) +
                             Funciones.Cadena.llenarCeroIzqDer(Consecutivo, 15) + ".zip";
 
-            Funciones.ZipFileClsNET.GetZIPDIAN(complePath, fileZip);
+            Funciones.ZipFileClsNET.GetZIPDIAN(archivosAIncluir, fileZip);
             return fileZip;
         }
 

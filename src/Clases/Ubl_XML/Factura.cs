@@ -188,11 +188,9 @@ namespace CymeZa.Clases.Ubl_XML
                 // GenerarXMLAutofactura remove its text ("<u></u>" or '<u xmlns=""></u>') from the
                 // serialized string, so that extension ends up with empty content. If this text
                 // changes, those Replace calls must change with it.
-                String ublExtensioXsi = "<u></u>";
-
                 XmlDocument XmlDoc = new XmlDocument();
 
-                XmlDoc.LoadXml(ublExtensioXsi);
+                XmlDoc.LoadXml("<u></u>");
                 UBLExtension.Add(new UBLExtensionType() { ExtensionContent = XmlDoc.DocumentElement });
 
 
@@ -784,30 +782,30 @@ namespace CymeZa.Clases.Ubl_XML
                 // zero. Otherwise the element is null.
                 factura.AllowanceCharge = (Cadena.ConvertToDecimal(VrDescuentos) > 0.0m || Cadena.ConvertToDecimal(VrCargos) > 0.0m) ? DianStandares.getDctoOrCargo(VrDescuentos, TarifaDctoGlobal, VrCargos, TarifaCargoGlobal, IdCurrency, _LineExtensionAmount) : null;
 
-                List<TaxTotalType> bb = new List<TaxTotalType>();
+                List<TaxTotalType> totalesImpuesto = new List<TaxTotalType>();
                 // Document tax totals: one TaxTotal per tax code over all lines, leaving out 05,
                 // 06, 07 and any entry whose value is not above zero. Those three codes go to
                 // WithholdingTaxTotal instead. Each line repeats the same split below.
                 Productos.SelectMany(sm => sm.ImpuestosPorItem.Where(im => im.IdImpuesto != "05" && im.IdImpuesto != "06" && im.IdImpuesto != "07" && Cadena.ConvertToDecimal(im.VrImpuesto) > 0.0m)).ToList().GroupBy(i => i.IdImpuesto)
                 .Select(grp => grp.ToList()).ToList().ForEach(r=> {
-                    bb.Add(DianStandares.getTaxtTotal(r,factura.CustomizationID.Value, this.IdCurrency));
+                    totalesImpuesto.Add(DianStandares.getTaxtTotal(r,factura.CustomizationID.Value, this.IdCurrency));
                 });
 
-                factura.TaxTotal = bb.ToArray();
+                factura.TaxTotal = totalesImpuesto.ToArray();
 
-                 bb = new List<TaxTotalType>();
+                 totalesImpuesto = new List<TaxTotalType>();
 
                 // This filter parses with Convert.ToDecimal rather than Cadena.ConvertToDecimal.
                 // It uses the current culture and throws on text it cannot parse, which sends the
                 // whole invoice to the catch and returns an empty string.
                 Productos.SelectMany(sm => sm.ImpuestosPorItem.Where(im => (im.IdImpuesto == "05" || im.IdImpuesto=="06" || im.IdImpuesto=="07") && Convert.ToDecimal(im.VrImpuesto) > 0.0m)).ToList().GroupBy(i => i.IdImpuesto)
                 .Select(grp => grp.ToList()).ToList().ForEach(r => {
-                    bb.Add(DianStandares.getTaxtTotal(r, factura.CustomizationID.Value, this.IdCurrency));
+                    totalesImpuesto.Add(DianStandares.getTaxtTotal(r, factura.CustomizationID.Value, this.IdCurrency));
                 });
 
                 // WithholdingTaxTotal stays unset when no line has a positive 05, 06 or 07, while
                 // TaxTotal is always assigned, possibly as an empty array.
-                if (bb.Count > 0) factura.WithholdingTaxTotal = bb.ToArray();
+                if (totalesImpuesto.Count > 0) factura.WithholdingTaxTotal = totalesImpuesto.ToArray();
 
 
                 factura.LegalMonetaryTotal = new MonetaryTotalType()//Información de totales legales
@@ -1225,14 +1223,14 @@ namespace CymeZa.Clases.Ubl_XML
                 fe.RutaCertificado = pathCertifcado+".p12";
                 fe.ClaveCertificado = claveCertificada;
 
-                byte[] bytesFirmados = fe.FirmarFactura(new FileInfo(@path), DateTime.Now, 2);
+                byte[] bytesFirmados = fe.FirmarFactura(new FileInfo(path), DateTime.Now, 2);
 
 
 
                 this.XmlEnviado = Convert.ToBase64String(bytesFirmados);
                 // The signed bytes overwrite the unsigned file at the same path. XmlEnviado holds
                 // those same bytes in base64.
-                System.IO.File.WriteAllBytes(@path, bytesFirmados);
+                System.IO.File.WriteAllBytes(path, bytesFirmados);
             }
             catch (Exception w)
             {
@@ -1398,36 +1396,36 @@ namespace CymeZa.Clases.Ubl_XML
 
         public String GenerarZip1(String agDirectory=null)
         {
-            var carpetaZip =  (agDirectory ?? "") + "z" +
+            var pathZip =  (agDirectory ?? "") + "z" +
                  Cadena.llenarCeroIzqDer(this.NitFacturadorE, 10) +
                  "000" +
                  DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) +
                  Cadena.llenarCeroIzqDer(this.Resolucion.Prefijo != null && !string.IsNullOrWhiteSpace(this.Resolucion.Prefijo) ? this.Consecutivo.Replace(this.Resolucion.Prefijo, "") : this.Consecutivo, 15) + ".zip";
             // The existing archive is deleted first.
-            if (File.Exists(carpetaZip))
+            if (File.Exists(pathZip))
             {
-                File.Delete(carpetaZip);
+                File.Delete(pathZip);
             }
-            Funciones.ZipFileClsNET.GetZIPDIAN(new List<String>() { this.GenerarXML(agDirectory, "fv" + Cadena.llenarCeroIzqDer(this.NitFacturadorE, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) + Cadena.llenarCeroIzqDer(this.Resolucion.Prefijo != null && !string.IsNullOrWhiteSpace(this.Resolucion.Prefijo) ? this.Consecutivo.Replace(this.Resolucion.Prefijo, "") : this.Consecutivo, 15) + ".xml", agDirectory + "Library\\Certificado", CertificadoClave) }, carpetaZip);
-            return carpetaZip;
+            Funciones.ZipFileClsNET.GetZIPDIAN(new List<String>() { this.GenerarXML(agDirectory, "fv" + Cadena.llenarCeroIzqDer(this.NitFacturadorE, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) + Cadena.llenarCeroIzqDer(this.Resolucion.Prefijo != null && !string.IsNullOrWhiteSpace(this.Resolucion.Prefijo) ? this.Consecutivo.Replace(this.Resolucion.Prefijo, "") : this.Consecutivo, 15) + ".xml", agDirectory + "Library\\Certificado", CertificadoClave) }, pathZip);
+            return pathZip;
         }
 
         public String GenerarZipCChar(String agDirectory = null)
         {
-            var carpetaZip = (agDirectory ?? "") + "z" +
+            var pathZip = (agDirectory ?? "") + "z" +
                  Cadena.llenarCeroIzqDer(this.NitFacturadorE, 10) +
                  "000" +
                  DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) +
                  Cadena.llenarCeroIzqDer(this.Resolucion.Prefijo != null && !string.IsNullOrWhiteSpace(this.Resolucion.Prefijo) ? this.Consecutivo.Replace(this.Resolucion.Prefijo, "") : this.Consecutivo, 15) + ".zip";
-            if (File.Exists(carpetaZip))
+            if (File.Exists(pathZip))
             {
-                File.Delete(carpetaZip);
+                File.Delete(pathZip);
             }
 
             String file = this.GenerarXML(agDirectory, "fv" + Cadena.llenarCeroIzqDer(this.NitFacturadorE, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) + Cadena.llenarCeroIzqDer(this.Resolucion.Prefijo != null && !string.IsNullOrWhiteSpace(this.Resolucion.Prefijo) ? this.Consecutivo.Replace(this.Resolucion.Prefijo, "") : this.Consecutivo, 15) + ".xml", agDirectory + "Library\\Certificado", CertificadoClave);
             byte[] fileToCompress = File.ReadAllBytes(file);
 
-            using (FileStream compressedFileStream = new FileStream(carpetaZip, FileMode.Create))
+            using (FileStream compressedFileStream = new FileStream(pathZip, FileMode.Create))
             {
                 // The output is a single raw Deflate stream of the XML bytes, with no zip archive
                 // structure or entry name.
@@ -1437,7 +1435,7 @@ namespace CymeZa.Clases.Ubl_XML
                 }
             }
 
-            return carpetaZip;
+            return pathZip;
         }
 
         /// <summary>

@@ -171,21 +171,21 @@ namespace CymeZa.Clases.Ubl_XML
 
                 // This labelled form is only what the QR image encodes. The CUNE hash is computed
                 // from the unlabelled join below, not from this text.
-                StringBuilder sCUFE = new StringBuilder();
-                sCUFE.Append("NumNE: " + NominaIndividual.NumeroSecuenciaXML.Numero);
-                sCUFE.Append("FecNE:" + NominaIndividual.Periodo.FechaGen.ToString("yyyy-MM-dd"));
+                StringBuilder stQr = new StringBuilder();
+                stQr.Append("NumNE: " + NominaIndividual.NumeroSecuenciaXML.Numero);
+                stQr.Append("FecNE:" + NominaIndividual.Periodo.FechaGen.ToString("yyyy-MM-dd"));
                 // The "K" specifier depends on FechaCargue.Kind. Local gives an offset such as
                 // "-05:00", Utc gives "Z" and Unspecified gives nothing. The same text feeds
                 // HoraGen, the QR text, Notas and the CUNE, so all four stay consistent only while
                 // they use this one format.
-                sCUFE.Append("HorNE:" + FechaCargue.ToString("HH:mm:ssK"));
-                sCUFE.Append("ValDev:" + DevengTotal);
-                sCUFE.Append("ValDed:" + DeduccTotal);
-                sCUFE.Append("ValToINE:" + ComprobTotal);
-                sCUFE.Append("NitNE:" + NominaIndividual.ProveedorXML.NIT);
-                sCUFE.Append("DocEmp:" + Trabajador.NumeroDocumento);
-                sCUFE.Append("TipoXML:102");
-                sCUFE.Append("TipAmb:" + Ambiente.ToString());
+                stQr.Append("HorNE:" + FechaCargue.ToString("HH:mm:ssK"));
+                stQr.Append("ValDev:" + DevengTotal);
+                stQr.Append("ValDed:" + DeduccTotal);
+                stQr.Append("ValToINE:" + ComprobTotal);
+                stQr.Append("NitNE:" + NominaIndividual.ProveedorXML.NIT);
+                stQr.Append("DocEmp:" + Trabajador.NumeroDocumento);
+                stQr.Append("TipoXML:102");
+                stQr.Append("TipAmb:" + Ambiente.ToString());
 
                 // The CUNE input joins, with no separators: Numero, FechaGen as yyyy-MM-dd, the
                 // HoraGen text, the three totals, the employer NIT, NumeroDocumento, "102", PIN and
@@ -200,7 +200,7 @@ namespace CymeZa.Clases.Ubl_XML
                 // GenerarCódigo QR
                 Gma.QrCodeNet.Encoding.QrEncoder qrEncoder = new Gma.QrCodeNet.Encoding.QrEncoder(Gma.QrCodeNet.Encoding.ErrorCorrectionLevel.L);
                 Gma.QrCodeNet.Encoding.QrCode qrCode;
-                qrEncoder.TryEncode(sCUFE.ToString(), out qrCode);
+                qrEncoder.TryEncode(stQr.ToString(), out qrCode);
                 // Error correction level L, 5-pixel modules and a 2-module quiet zone, written as
                 // JPEG.
                 var graphRenderer = new Gma.QrCodeNet.Encoding.Windows.Render.DrawingBrushRenderer(new Gma.QrCodeNet.Encoding.Windows.Render.FixedModuleSize(5, Gma.QrCodeNet.Encoding.Windows.Render.QuietZoneModules.Two));
@@ -510,8 +510,8 @@ namespace CymeZa.Clases.Ubl_XML
         {
             // The folder name is appended without a separator, so agDirectory must end with a
             // backslash. With a certificate path, each employer NIT gets its own subfolder.
-            string _pat = string.IsNullOrEmpty(agDirectory) ? ContratoComponentes.Funciones.getMainDirectory() : agDirectory;
-            _pat += string.IsNullOrWhiteSpace(pathCertifcado) ? "FactInvoice" : $"FactInvoice\\{Empleador.Nit}";
+            string directorio = string.IsNullOrEmpty(agDirectory) ? ContratoComponentes.Funciones.getMainDirectory() : agDirectory;
+            directorio += string.IsNullOrWhiteSpace(pathCertifcado) ? "FactInvoice" : $"FactInvoice\\{Empleador.Nit}";
             try
             {
                 // The declaration text is rewritten to utf-8 and the placeholder extension content
@@ -519,31 +519,30 @@ namespace CymeZa.Clases.Ubl_XML
                 string xmlBase = GenerarNomEmpleado().Replace("utf-16", "utf-8").Replace("<u></u>", "").Replace("<u xmlns=\"\"></u>", "");
                 XDocument document = XDocument.Parse(xmlBase);
                 document.Declaration = new XDeclaration("1.0", "UTF-8", "no");
-                if (!Directory.Exists(_pat)) Directory.CreateDirectory(_pat);
+                if (!Directory.Exists(directorio)) Directory.CreateDirectory(directorio);
                 // The file name is "nom", the padded NIT, "000", the last two digits of the
                 // current year and the padded Consecutivo with IdCia removed. For 2024 the year
                 // part is "24". The year comes from the clock, not from FechaCargue.
                 nombreXml = "nom" + Funciones.Cadena.llenarCeroIzqDer(Empleador.Nit, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) + Funciones.Cadena.llenarCeroIzqDer((IdCia != null && !string.IsNullOrWhiteSpace(IdCia)) ? Consecutivo.Replace(IdCia, "") : Consecutivo, 15) + ".xml";
-                _pat = _pat + "\\" + nombreXml;
+                directorio = directorio + "\\" + nombreXml;
                 GC.Collect();
                 GC.WaitForPendingFinalizers();
-                document.Save(_pat, SaveOptions.OmitDuplicateNamespaces);
-                NameArchivo = Path.GetFileNameWithoutExtension(_pat);
+                document.Save(directorio, SaveOptions.OmitDuplicateNamespaces);
+                NameArchivo = Path.GetFileNameWithoutExtension(directorio);
                 CalvidorFirmaDianV2.FirmaElectronica fe = new CalvidorFirmaDianV2.FirmaElectronica
                 {
                     RolFirmante = CalvidorFirmaDianV2.RolFirmante.Emisor,
                     RutaCertificado = !string.IsNullOrWhiteSpace(pathCertifcado) ? pathCertifcado : (string.IsNullOrEmpty(agDirectory) ? ContratoComponentes.Funciones.getMainDirectory() : agDirectory) + "Library\\Certificado.p12",
                     ClaveCertificado = CertificadoClave
                 };
-                FileInfo plantilla = new FileInfo(_pat);
                 // The file saved just above is what gets signed, so the save must come first.
-                byte[] Firma = fe.FirmarNominaIndividual(plantilla, DateTime.Now, 2);
+                byte[] Firma = fe.FirmarNominaIndividual(new FileInfo(directorio), DateTime.Now, 2);
 
                 XmlEnviado = Convert.ToBase64String(Firma);
 
                 // The signed bytes replace the unsigned file at the same path. XmlEnviado holds
                 // the same bytes in base64.
-                File.WriteAllBytes(_pat, Firma);
+                File.WriteAllBytes(directorio, Firma);
             }
             catch (Exception ex)
             {
@@ -551,7 +550,7 @@ namespace CymeZa.Clases.Ubl_XML
                 Funciones.LogWeb.write();
                 throw;
             }
-            return _pat;
+            return directorio;
         }
 
         public void AgregarAnexoXML(string agRutaArchivoXML)
@@ -565,12 +564,12 @@ namespace CymeZa.Clases.Ubl_XML
         /// </summary>
         public string GenerarZip(string agDirectory = null, string pathCertificado = null)
         {
-            List<string> xml = new List<string> { GenerarXML(agDirectory, pathCertificado) };
+            List<string> archivosAIncluir = new List<string> { GenerarXML(agDirectory, pathCertificado) };
 
             // The zip name uses Consecutivo without removing IdCia. When IdCia is set, its numeric
             // part can therefore differ from the XML file name.
             string xmlZip = (agDirectory ?? "") + "z" + Funciones.Cadena.llenarCeroIzqDer(Empleador.Nit, 10) + "000" + DateTime.Now.Year.ToString().Substring(DateTime.Now.Year.ToString().Length - 2) + Funciones.Cadena.llenarCeroIzqDer(Consecutivo, 15) + ".zip";
-            Funciones.ZipFileClsNET.GetZIPDIAN(xml, xmlZip);
+            Funciones.ZipFileClsNET.GetZIPDIAN(archivosAIncluir, xmlZip);
             return xmlZip;
         }
 

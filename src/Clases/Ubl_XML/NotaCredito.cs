@@ -115,7 +115,7 @@ namespace CymeZa.Clases.Ubl_XML
                 // example, consecutive "NC 15" contributes "NC15" and IVA 19000.00 contributes
                 // "0119000.00". Only _PayableAmount is trimmed, so _LineExtensionAmount must arrive
                 // without padding.
-                var d = Consecutivo.Trim().Replace(" ", "") +
+                var cadenaCUDE = Consecutivo.Trim().Replace(" ", "") +
                       FechaCargue.ToString("yyyy-MM-ddHH:mm:ssK") +
                       _LineExtensionAmount +
                       (Impuestos.Where(i => i.IdImpuesto.Equals("01")).Select(i => i.IdImpuesto + i.VrImpuesto).FirstOrDefault() ?? "010.00") +
@@ -124,10 +124,10 @@ namespace CymeZa.Clases.Ubl_XML
                       _PayableAmount.Trim() +
                       Proveedor.Nit.Trim() +
                       Cliente.Nit.Trim() + Resolucion.NombreSoftware.Trim() + (Simulacion ? "2" : "1");
-                // The hash is the lowercase SHA-384 hex of d. The environment flag in schemeID
-                // must match both the last character of d and ProfileExecutionID; all three come
-                // from Simulacion.
-                notaC.UUID = new UUIDType() { schemeName = "CUDE-SHA384", schemeID = (Simulacion ? "2" : "1"), Value = Cifrado.toSHA384(d).ToLower() };
+                // The hash is the lowercase SHA-384 hex of cadenaCUDE. The environment flag in
+                // schemeID must match both the last character of cadenaCUDE and
+                // ProfileExecutionID; all three come from Simulacion.
+                notaC.UUID = new UUIDType() { schemeName = "CUDE-SHA384", schemeID = (Simulacion ? "2" : "1"), Value = Cifrado.toSHA384(cadenaCUDE).ToLower() };
 
                 List<UBLExtensionType> extList = new List<UBLExtensionType>();
                 // Extension for Dian extensions with parse info
@@ -176,7 +176,7 @@ namespace CymeZa.Clases.Ubl_XML
                 // Observaciones is blank. The third note joins internal fields with "-", and empty
                 // fields still leave their separators.
                 notaC.Note = new NoteType[]
-                { new NoteType(){Value = d },
+                { new NoteType(){Value = cadenaCUDE },
                 (string.IsNullOrWhiteSpace(Observaciones)? null : new NoteType(){ Value = Observaciones}),
                 new NoteType(){Value = TipDoc + "-" + NumInterno + "-" + IdCia + "-" + IdAge + "-" + Cliente.PrimerNombre + " " + Cliente.SegundoNombre+ "-" + Cliente.Apellidos + "-" + OrigenAdd + "-" + VrIVA + "-"+ VrIOtrosImp } };
 
@@ -772,38 +772,38 @@ namespace CymeZa.Clases.Ubl_XML
         /// </summary>
         public void agregarImpuesto(Factura.TipoImpuesto agTipoImpuesto, String agPorcentaje, String agVrImpuesto, string agBaseImpto)
         {
-            string agID = "";
+            string idImpuesto = "";
             switch (agTipoImpuesto)
             {
                 case Factura.TipoImpuesto.IVA:
-                    agID = "01";
+                    idImpuesto = "01";
                     break;
                 case Factura.TipoImpuesto.ReteICA:
-                    agID = "03";
+                    idImpuesto = "03";
                     break;
                 case Factura.TipoImpuesto.ImpoConsumo:
-                    agID = "04";
+                    idImpuesto = "04";
                     break;
                 case Factura.TipoImpuesto.ReteIVA:
-                    agID = "05";
+                    idImpuesto = "05";
                     break;
                 case Factura.TipoImpuesto.ReteFuente:
-                    agID = "06";
+                    idImpuesto = "06";
                     break;
                 case Factura.TipoImpuesto.INCarbono:
-                    agID = "23";
+                    idImpuesto = "23";
                     break;
                 case Factura.TipoImpuesto.INCombustibles:
-                    agID = "24";
+                    idImpuesto = "24";
                     break;
                 case Factura.TipoImpuesto.SobretasaCombus:
-                    agID = "25";
+                    idImpuesto = "25";
                     break;
                 case Factura.TipoImpuesto.Soldicom:
-                    agID = "26";
+                    idImpuesto = "26";
                     break;
             }
-            this.Impuestos.Add(new Impuesto() { VrImpuesto = agVrImpuesto, VrPorcentaje = agPorcentaje, BaseImpuesto = agBaseImpto, IdImpuesto = agID });
+            this.Impuestos.Add(new Impuesto() { VrImpuesto = agVrImpuesto, VrPorcentaje = agPorcentaje, BaseImpuesto = agBaseImpto, IdImpuesto = idImpuesto });
         }
 
         public void agregarProducto(String agIdProducto, String agDescripcion, String agUnidadPdcto, String agCntSalidas, String agVrUnitarioBruto, String agVrUnitarioNeto, string agDctoItem, String agNetoItem, string agTarifaDcto, List<Impuesto> agImptosXItem, Mandatario agMandatario = null)
@@ -872,10 +872,10 @@ namespace CymeZa.Clases.Ubl_XML
         /// </summary>
         private TaxTotalType[] getTaxTotalNC(List<Impuesto> impto)
         {
-            List<TaxTotalType> lisrta = new List<TaxTotalType>();
+            List<TaxTotalType> lista = new List<TaxTotalType>();
             impto.ForEach(i =>
             {
-                lisrta.Add(new TaxTotalType()
+                lista.Add(new TaxTotalType()
                 {
                     TaxAmount = new TaxAmountType() { currencyID = IdCurrency, Value = (i.VrImpuesto) },
                     TaxSubtotal = new TaxSubtotalType[]{
@@ -896,7 +896,7 @@ namespace CymeZa.Clases.Ubl_XML
                     }
                 });
             });
-            return lisrta.ToArray();
+            return lista.ToArray();
         }
 
         public string getCUDE()

@@ -499,7 +499,7 @@ namespace CymeZa.Clases.Ubl_XML
                 // Set before signing, without the extension.
                 NameArchivo = Path.GetFileNameWithoutExtension(rta);
                 //Firma del XML
-                CalvidorFirmaDianV1.FirmaElectronica c = new CalvidorFirmaDianV1.FirmaElectronica
+                CalvidorFirmaDianV1.FirmaElectronica datosFirma = new CalvidorFirmaDianV1.FirmaElectronica
                 {
                     RolFirmante = CalvidorFirmaDianV1.RolFirmante.No_Aplica,
                     RutaCertificado = (string.IsNullOrEmpty(agDirectory) ? ContratoComponentes.Funciones.getMainDirectory() : agDirectory) + "Library\\Certificado.p12",
@@ -507,7 +507,7 @@ namespace CymeZa.Clases.Ubl_XML
                 };
                 // The certificate path is the same base directory plus "Library\Certificado.p12".
                 // The signed bytes overwrite the saved file, and XmlEnviado holds them in base64.
-                var resultado = c.FirmarNotaDebito(new FileInfo(rta), DateTime.Now);
+                var resultado = datosFirma.FirmarNotaDebito(new FileInfo(rta), DateTime.Now);
                 XmlEnviado = Convert.ToBase64String(resultado);
                 File.WriteAllBytes(rta, resultado);
             }
@@ -617,11 +617,11 @@ namespace CymeZa.Clases.Ubl_XML
 
         private TaxTotalType[] getTaxTotalND(List<Impuesto> impto)
         {
-            List<TaxTotalType> lisrta = new List<TaxTotalType>();
+            List<TaxTotalType> lista = new List<TaxTotalType>();
             // One TaxTotal per entry, with no grouping or summing by tax ID.
             impto.ForEach(i =>
             {
-                lisrta.Add(new TaxTotalType
+                lista.Add(new TaxTotalType
                 {
                     TaxAmount = new TaxAmountType { currencyID = IdCurrency, Value = i.VrImpuesto },
                     TaxSubtotal = new TaxSubtotalType[]{
@@ -639,7 +639,7 @@ namespace CymeZa.Clases.Ubl_XML
                         }
                 });
             });
-            return lisrta.ToArray();
+            return lista.ToArray();
         }
 
         /// <summary>

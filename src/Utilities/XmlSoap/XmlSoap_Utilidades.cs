@@ -512,13 +512,13 @@ namespace CymeZa.Utilities.XmlSoap
 
                 byte[] archivo = Encoding.UTF8.GetBytes(xmlDocument.InnerXml);
 
-                eFacturacionColombia_V2.Firma.FirmaElectronica Firmar = new eFacturacionColombia_V2.Firma.FirmaElectronica();
+                eFacturacionColombia_V2.Firma.FirmaElectronica firmaElectronica = new eFacturacionColombia_V2.Firma.FirmaElectronica();
 
                 // Signs in the provider role, using the current time as the signing time.
-                Firmar.RolFirmante = eFacturacionColombia_V2.Firma.RolFirmante.Proveedor;
-                Firmar.RutaCertificado = pathCertificado + ".p12";
-                Firmar.ClaveCertificado = claveCertificado;
-                byte[] salida = Firmar.FirmarAttachedDocument(archivo, DateTime.Now, 1);
+                firmaElectronica.RolFirmante = eFacturacionColombia_V2.Firma.RolFirmante.Proveedor;
+                firmaElectronica.RutaCertificado = pathCertificado + ".p12";
+                firmaElectronica.ClaveCertificado = claveCertificado;
+                byte[] salida = firmaElectronica.FirmarAttachedDocument(archivo, DateTime.Now, 1);
 
                 return Encoding.UTF8.GetString(salida);
 
