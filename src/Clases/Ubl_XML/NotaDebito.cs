@@ -9,7 +9,6 @@ using System.Xml;
 using ContratoComponentes;
 using Gma.QrCodeNet.Encoding;
 using Gma.QrCodeNet.Encoding.Windows.Render;
-using Estandares = CymeZa.Clases.Ubl_XML.DianStandares;
 using System.Xml.Linq;
 
 namespace CymeZa.Clases.Ubl_XML
@@ -214,7 +213,7 @@ namespace CymeZa.Clases.Ubl_XML
                                     // postal zones to 6. A null value in either field throws, and
                                     // the whole note comes back empty.
                                     RegistrationName = new RegistrationNameType { Value = Proveedor.RazonSocial},
-                                    CompanyID = new CompanyIDType { schemeAgencyID = "195", schemeAgencyName = "CO, DIAN (Dirección de Impuestos y Aduanas Nacionales)", schemeID = Proveedor.DVNit, schemeName = Estandares.getTipoIDFiscal(Proveedor.TipDoc), Value = Proveedor.Nit },
+                                    CompanyID = new CompanyIDType { schemeAgencyID = "195", schemeAgencyName = "CO, DIAN (Dirección de Impuestos y Aduanas Nacionales)", schemeID = Proveedor.DVNit, schemeName = DianStandares.getTipoIDFiscal(Proveedor.TipDoc), Value = Proveedor.Nit },
                                     TaxLevelCode = new TaxLevelCodeType { Value = string.IsNullOrWhiteSpace(Proveedor.TaxLevelCode)?"R-99-PN": Proveedor.TaxLevelCode, listName = !string.IsNullOrWhiteSpace(Proveedor.TaxLevelCodeLName)?Proveedor.TaxLevelCodeLName:"49" },
                                     RegistrationAddress = new AddressType
                                     {
@@ -239,7 +238,7 @@ namespace CymeZa.Clases.Ubl_XML
                         PartyLegalEntity = new PartyLegalEntityType[]{
                                 new PartyLegalEntityType{
                                     RegistrationName = new RegistrationNameType { Value = Proveedor.RazonSocial },
-                                    CompanyID = new CompanyIDType { schemeAgencyID ="195", schemeAgencyName="CO, DIAN (Dirección de Impuestos y Aduanas Nacionales)", schemeID = Proveedor.DVNit, schemeName = Estandares.getTipoIDFiscal(Proveedor.TipDoc), Value = Proveedor.Nit },
+                                    CompanyID = new CompanyIDType { schemeAgencyID ="195", schemeAgencyName="CO, DIAN (Dirección de Impuestos y Aduanas Nacionales)", schemeID = Proveedor.DVNit, schemeName = DianStandares.getTipoIDFiscal(Proveedor.TipDoc), Value = Proveedor.Nit },
                                 }
                             },
                         //Método de contacto
@@ -304,7 +303,7 @@ namespace CymeZa.Clases.Ubl_XML
                                     // never read, so they may be null without breaking the
                                     // truncation.
                                     RegistrationName = new RegistrationNameType{ Value = Cliente.Nit.Equals("222222222222")?"consumidor final":Cliente.RazonSocial },
-                                    CompanyID = new CompanyIDType { schemeAgencyID = "195", schemeAgencyName = "CO, DIAN (Dirección de Impuestos y Aduanas Nacionales)", schemeID = Cliente.DVNit, schemeName = Cliente.Nit.Equals("222222222222")?"13":Estandares.getTipoIDFiscal(Cliente.TipDoc), Value = Cliente.Nit },
+                                    CompanyID = new CompanyIDType { schemeAgencyID = "195", schemeAgencyName = "CO, DIAN (Dirección de Impuestos y Aduanas Nacionales)", schemeID = Cliente.DVNit, schemeName = Cliente.Nit.Equals("222222222222")?"13":DianStandares.getTipoIDFiscal(Cliente.TipDoc), Value = Cliente.Nit },
                                     TaxLevelCode = new TaxLevelCodeType { Value = !string.IsNullOrWhiteSpace(Cliente.TaxLevelCode) && !Cliente.Nit.Equals("222222222222")?Cliente.TaxLevelCode:"R-99-PN", listName = !string.IsNullOrWhiteSpace(Cliente.TaxLevelCodeLName) && !Cliente.Nit.Equals("222222222222")?Cliente.TaxLevelCodeLName:"49" },
                                     RegistrationAddress = Cliente.Nit.Equals("222222222222")?null:new AddressType
                                     {
@@ -333,7 +332,7 @@ namespace CymeZa.Clases.Ubl_XML
                                     // mapped ID type, even for the final-consumer NIT. Only the
                                     // tax scheme block substitutes values.
                                     RegistrationName = new RegistrationNameType{ Value = Cliente.RazonSocial },
-                                    CompanyID = new CompanyIDType { schemeAgencyID = "195", schemeAgencyName = "CO, DIAN (Dirección de Impuestos y Aduanas Nacionales)", schemeID = Cliente.DVNit, schemeName = Estandares.getTipoIDFiscal(Cliente.TipDoc), Value = Cliente.Nit },
+                                    CompanyID = new CompanyIDType { schemeAgencyID = "195", schemeAgencyName = "CO, DIAN (Dirección de Impuestos y Aduanas Nacionales)", schemeID = Cliente.DVNit, schemeName = DianStandares.getTipoIDFiscal(Cliente.TipDoc), Value = Cliente.Nit },
                                 }
                             },
 
@@ -359,7 +358,7 @@ namespace CymeZa.Clases.Ubl_XML
                                     schemeAgencyID = "195",
                                     schemeAgencyName = "CO, DIAN (Dirección de Impuestos y Aduanas Nacionales)",
                                     schemeID = Cliente.DVNit,
-                                    schemeName = Estandares.getTipoIDFiscal(Cliente.TipDoc),
+                                    schemeName = DianStandares.getTipoIDFiscal(Cliente.TipDoc),
                                     Value = Cliente.Nit
                                 }
                             }
@@ -632,7 +631,7 @@ namespace CymeZa.Clases.Ubl_XML
                                     Percent = new PercentType1{ Value = i.VrPorcentaje },
                                     TaxScheme = new TaxSchemeType{
                                         ID = new IDType{ Value = i.IdImpuesto },
-                                        Name = new NameType1{ Value = Estandares.getNameImpuesto(i.IdImpuesto) }
+                                        Name = new NameType1{ Value = DianStandares.getNameImpuesto(i.IdImpuesto) }
                                     }
                                 }
                             }
@@ -667,7 +666,7 @@ namespace CymeZa.Clases.Ubl_XML
                                 TaxScheme = new TaxSchemeType
                                 {
                                     ID = new IDType { Value = i.IdImpuesto },
-                                    Name = new NameType1 { Value = Estandares.getNameImpuesto(i.IdImpuesto) }
+                                    Name = new NameType1 { Value = DianStandares.getNameImpuesto(i.IdImpuesto) }
                                 }
                             }
                         }).ToArray()
@@ -693,7 +692,7 @@ namespace CymeZa.Clases.Ubl_XML
                                 TaxScheme = new TaxSchemeType
                                 {
                                     ID = new IDType { Value = i.IdImpuesto },
-                                    Name = new NameType1 { Value = Estandares.getNameImpuesto(i.IdImpuesto) }
+                                    Name = new NameType1 { Value = DianStandares.getNameImpuesto(i.IdImpuesto) }
                                 }
                             }
                         }).ToArray()
