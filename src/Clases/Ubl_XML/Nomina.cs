@@ -304,7 +304,7 @@ namespace CymeZa.Clases.Ubl_XML
                 #region Devengados
 
                 // Every list property must be non-null. A null list throws on Count, and the catch
-                // below then makes the method return "".
+                // below logs the error and throws it on to the caller.
                 NominaIndividual.Devengados = new NominaIndividualTypeDevengados
                 {
                     Basico = new NominaIndividualTypeDevengadosBasico { DiasTrabajados = Convert.ToString(DiasTrabajados), SueldoTrabajado = SueldoTrabajado },
