@@ -111,13 +111,11 @@ namespace CymeZa.Clases.Cliente
 
             // The encoding element comes before the transport element because a custom binding
             // needs its transport element last.
-            System.ServiceModel.Channels.CustomBinding binding = new System.ServiceModel.Channels.CustomBinding(new System.ServiceModel.Channels.BindingElement[]
+            return new System.ServiceModel.Channels.CustomBinding(new System.ServiceModel.Channels.BindingElement[]
         {
                messageEncoding,
                component
         });
-            
-            return binding;
         }
     }
 }
